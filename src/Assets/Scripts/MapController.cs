@@ -1,7 +1,6 @@
 using Pelnono.TimelineLabel;
 using braneVan;
 using FenbeTra;
-using MiniRoutine;
 using Ratify.Data;
 using Ratify.UI;
 using System;

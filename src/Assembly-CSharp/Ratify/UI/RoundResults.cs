@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using Ratify.Data;
-using Ratify.Simulation;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

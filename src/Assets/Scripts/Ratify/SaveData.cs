@@ -1,5 +1,4 @@
 using BeauData;
-using BeauPools;
 using Ratify.Data;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using FenbeTraGlossary;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

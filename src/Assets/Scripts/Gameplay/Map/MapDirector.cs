@@ -192,7 +192,7 @@ namespace Ratify
             timeline.SetGenericBinding(track, value);
         }
 
-        public void PlayTimeline(string timelineName, Action onComplete)
+        public void PlayTimeline(string timelineName, Action onComplete = null)
         {
             StopTimeline();
             lastTimeline = timelines.Where(x => x.gameObject.name == timelineName).FirstOrDefault();
