@@ -128,7 +128,7 @@ namespace Ratify.UI
             StartCoroutine(ResetLayout_CR());
         }
 
-        private InterviewNode GetNode(Interview interview, InterviewMemento.NodeLookup lookup)
+        private InterviewNode GetNode(Data.Interview interview, InterviewMemento.NodeLookup lookup)
         {
             if (interview.Id != lookup.InterviewId)
                 interview = GameManager.Instance.Settings.DynamicNodes.Where(x => x.Id == lookup.InterviewId).FirstOrDefault();

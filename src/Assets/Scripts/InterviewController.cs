@@ -93,7 +93,7 @@ namespace Ratify {
 		[SerializeField] PointerListener characterPointerListener;
 		[SerializeField] Animator characterNameplateAnimator;
 
-		Character character;
+		CharacterPuppet character;
 		int questionsAsked;
 		Ratify.UI.Interview interviewUI;
 		Ratify.UI.TokenInspector tokenInspectorUI;
@@ -263,10 +263,10 @@ namespace Ratify {
 			var prefabPath = context.Character.Prefab
 				.Replace("Assets/Resources/", string.Empty)
 				.Replace(".prefab", string.Empty);
-			var request = Resources.LoadAsync(prefabPath, typeof(Character));
+			var request = Resources.LoadAsync(prefabPath, typeof(CharacterPuppet));
 			yield return request;
 
-			character = (Character)Object.Instantiate(request.asset);
+			character = (CharacterPuppet)Object.Instantiate(request.asset);
 			character.transform.SetParent(characterMount, false);
 
 			nameplate.Refresh(

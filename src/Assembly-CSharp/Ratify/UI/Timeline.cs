@@ -54,7 +54,7 @@ namespace Ratify.UI {
 
         //--------------------
 
-        public void SetupTimeline(List<State> orderedStates, List<State> groupedStates) {
+        public void SetupTimeline(List<Data.State> orderedStates, List<Data.State> groupedStates) {
             this.stateStances.Clear();
             this.statePool.RecycleAll(true);
 
@@ -84,7 +84,7 @@ namespace Ratify.UI {
 
         //--------------------
 
-        public void SetStateType(State state, StateType type) {
+        public void SetStateType(Data.State state, StateType type) {
             var go = this.stateStances[state.Id];
             this.SetType(go, type);
         }

@@ -51,7 +51,7 @@ namespace Ratify
     [Serializable]
     public class TokenMemento : IMemento
     {
-        public DatabaseRef<Token> Data;
+        public DatabaseRef<Data.Token> Data;
         public int Tier;
         public List<DatabaseRef<Character>> ObtainedFrom = new List<DatabaseRef<Character>>();        
         public int SortOrder;
@@ -97,7 +97,7 @@ namespace Ratify
     [Serializable]
     public class PampletMemento : IMemento
     {
-        public List<DatabaseRef<Token>> Tokens = new List<DatabaseRef<Token>>();
+        public List<DatabaseRef<Data.Token>> Tokens = new List<DatabaseRef<Data.Token>>();
         public List<DatabaseRef<Data.State>> AffectedStates = new List<DatabaseRef<Data.State>>();
         public DatabaseRef<Data.State> Location;
         public int Persuasiveness;

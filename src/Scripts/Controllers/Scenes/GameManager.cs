@@ -125,7 +125,7 @@ namespace Ratify
 			session = new Session();
 
 			// Setup initial state list
-			var states = database.Get<State>();
+			var states = database.Get<Data.State>();
 
 			session.Customization.Mode.Value = mode;
 
@@ -133,7 +133,7 @@ namespace Ratify
 			{
 				var stateAttitudes = mode.StateAttitudeSets.OrderBy(x => UnityEngine.Random.value).Select(x => x.Attitudes).FirstOrDefault().OrderBy(x => UnityEngine.Random.value).ToArray();
 
-				session.Conventions = mode.Conventions.OrderBy(x => UnityEngine.Random.value).Select(x => new DatabaseRef<State>(x)).ToList();
+				session.Conventions = mode.Conventions.OrderBy(x => UnityEngine.Random.value).Select(x => new DatabaseRef<Data.State>(x)).ToList();
 
 				for (int i = 0; i < session.Conventions.Count; i++)
 				{
@@ -154,7 +154,7 @@ namespace Ratify
 					session.States.Add(memento);
 				}
 
-				session.Conventions = new List<DatabaseRef<State>>(mode.Conventions.Select(x => new DatabaseRef<State>(x)).ToList());
+				session.Conventions = new List<DatabaseRef<Data.State>>(mode.Conventions.Select(x => new DatabaseRef<Data.State>(x)).ToList());
 			}
 
 			// Setup character list
@@ -169,7 +169,7 @@ namespace Ratify
 			}
 
 			// Randomize opponent's starting location
-			session.Map.OpponentLocation.Value = database.Get<State>().OrderBy(x => UnityEngine.Random.value).FirstOrDefault();
+			session.Map.OpponentLocation.Value = database.Get<Data.State>().OrderBy(x => UnityEngine.Random.value).FirstOrDefault();
 
 			// Setup token stats for each category
 			var tokenCategories = database.Get<TokenCategory>();

@@ -10,11 +10,11 @@ namespace Ratify.UI
         /// <summary>
         /// Used for matching overlays to an Attitude
         /// </summary>
-        public State State { get { return state;} }
+        public Data.State State { get { return state;} }
 
         public bool IsRevealed { get; set; }
 
-        [SerializeField] private State state;
+        [SerializeField] private Data.State state;
         [SerializeField] private TextMeshProUGUI label;
         [SerializeField] private Animator animator;
         [SerializeField] private StatePieChart statePieChart;

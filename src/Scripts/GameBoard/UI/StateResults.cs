@@ -60,7 +60,7 @@ namespace Ratify.UI
             }
         }
 
-        public void SetContent(State state, Stance result, bool isBonus)
+        public void SetContent(Data.State state, Stance result, bool isBonus)
         {
             thumbnail.sprite = state.Thumbnail;
             stateName.text = state.DisplayName;

@@ -12,7 +12,7 @@ namespace Ratify.UI {
 		[SerializeField] private TextMeshProUGUI characterLocation;
 		[SerializeField] private Image characterThumb;
 		
-		public void SetContent(Character character, State location) {
+		public void SetContent(Character character, Data.State location) {
 			characterName.text = character.DisplayName;
 			characterOccupation.text = character.Occupation;
 			characterLocation.text = location.GetLocationName(character.LocationType, true);

@@ -1,6 +1,7 @@
 using Ratify.Data;
 using FenbeTra;
 using Pelnono;
+using TimelineLabel = Pelnono.TimelineLabel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace Ratify.UI
             public bool IsAvailable;
             public Action OnClick;
             public string ContentHeader;
-            public Token Token;
+            public Ratify.Data.Token Token;
             public Action<Token> OnDeposit;
         }
 
@@ -274,7 +275,7 @@ namespace Ratify.UI
             newOptions.Add(option);
         }
 
-        public void AddDeposit(string content, Action onClick, Token token, Action<Token> onDeposit)
+        public void AddDeposit(string content, Action onClick, Ratify.Data.Token token, Action<Token> onDeposit)
         {
             var option = new Option();
 
@@ -287,7 +288,7 @@ namespace Ratify.UI
             newOptions.Add(option);
         }
 
-        public void AddAward(string contentHeader, Token token, Action onClick)
+        public void AddAward(string contentHeader, Ratify.Data.Token token, Action onClick)
         {
             var option = new Option();
 

@@ -1,0 +1,19 @@
+// Stand-in of the Unity engine (UnityEngine.Audio): AudioMixer and AudioMixerSnapshot; no audio output, so a transition does nothing.
+namespace UnityEngine.Audio
+{
+	public class AudioMixer : Object
+	{
+	}
+
+	public class AudioMixerSnapshot : Object
+	{
+		[SerializeField]
+		private AudioMixer m_AudioMixer;
+
+		public AudioMixer audioMixer { get { return m_AudioMixer; } }
+
+		public void TransitionTo(float timeToReach)
+		{
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in of the Unity engine (UnityEngine.StandIn): hooks input and physics into the frame loop (once, on first use).
+namespace UnityEngine.StandIn
+{
+	internal static class StandInHooks
+	{
+		static StandInHooks()
+		{
+			Engine.EarlyFrame += EarlyFrame;
+			Engine.Resetting += Reset;
+		}
+
+		// touching this runs the static constructor
+		internal static void Ensure()
+		{
+		}
+
+		private static void EarlyFrame()
+		{
+			HostInput.Step();
+			PhysicsWorld.Step();
+		}
+
+		private static void Reset()
+		{
+			HostInput.Reset();
+			HostUI.Reset();
+			PhysicsWorld.Reset();
+		}
+	}
+}

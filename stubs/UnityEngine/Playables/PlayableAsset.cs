@@ -1,0 +1,33 @@
+// Stand-in of the Unity engine (UnityEngine.Playables): IPlayableAsset, PlayableAsset and PlayableBinding.
+using System.Collections.Generic;
+
+namespace UnityEngine.Playables
+{
+	public interface IPlayableAsset
+	{
+		double duration { get; }
+		Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+	}
+
+	public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
+	{
+		public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+
+		public virtual double duration { get { return 0; } }
+
+		public virtual IEnumerable<PlayableBinding> outputs { get { yield break; } }
+	}
+
+	// One output of an asset: a track, named by the track's name.
+	public struct PlayableBinding
+	{
+		public string streamName { get; private set; }
+		public Object sourceObject { get; private set; }
+
+		internal PlayableBinding(string streamName, Object sourceObject)
+		{
+			this.streamName = streamName;
+			this.sourceObject = sourceObject;
+		}
+	}
+}
