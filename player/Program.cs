@@ -1,10 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using FenbeTra;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
 namespace Ratify.Player
 {
+	/// <summary>
+	/// The host: does the Unity player's part. Builds the boot scene and each scene as the game loads it,
+	/// runs frames, and turns typed commands into input.
+	/// </summary>
 	public static class Program
 	{
+		// Game time run after each command
+		public const float Stretch = 1f;
+
 		public static int Main(string[] args)
 		{
+			Start();
+			Console.WriteLine("Type 'help' for the commands.");
+			string line;
+			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+				{
+					continue;
+				}
+				Console.WriteLine("> " + line);
+				if (!Execute(line))
+				{
+					break;
+				}
+			}
 			return 0;
+		}
+
+		/// <summary>Builds the boot scene; the game's start-up component takes it from there.</summary>
+		public static void Start()
+		{
+			Scenes.Register();
+			Engine.BuildScene("Boot", Scenes.BuildBoot);
+			Engine.Run(Stretch);
+		}
+
+		/// <summary>Runs one typed command, then a stretch of game time. False on quit.</summary>
+		public static bool Execute(string line)
+		{
+			var words = Split(line);
+			string verb = words[0].ToLowerInvariant();
+			try
+			{
+				switch (verb)
+				{
+					case "quit":
+						return false;
+					case "help":
+						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | key KEY | type NAME TEXT | wait SECONDS | quit");
+						Console.WriteLine("NAME is an object's name as 'list' shows it, or a path Parent/Child.");
+						return true;
+					case "list":
+						List();
+						return true;
+					case "click":
+						Report(HostUI.Click(Find(words[1])) || WorldClick(Find(words[1])), "nothing took the click");
+						break;
+					case "drag":
+						Drag(Find(words[1]), Find(words[2]));
+						break;
+					case "pinch":
+						Pinch(float.Parse(words[1], CultureInfo.InvariantCulture));
+						break;
+					case "key":
+						HostInput.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+						break;
+					case "type":
+						Report(HostUI.Type(Find(words[1]), string.Join(" ", words.Skip(2))), "not an input field");
+						break;
+					case "wait":
+						Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+						return true;
+					default:
+						Console.WriteLine("Unknown command '" + verb + "'. Type 'help'.");
+						return true;
+				}
+			}
+			catch (IndexOutOfRangeException)
+			{
+				Console.WriteLine("Missing argument. Type 'help'.");
+				return true;
+			}
+			catch (ArgumentException e)
+			{
+				Console.WriteLine(e.Message);
+				return true;
+			}
+			Engine.Run(Stretch);
+			return true;
+		}
+
+		private static void Report(bool done, string otherwise)
+		{
+			if (!done)
+			{
+				Console.WriteLine(otherwise);
+			}
+		}
+
+		private static string[] Split(string line)
+		{
+			var words = new List<string>();
+			bool quoted = false;
+			var word = new System.Text.StringBuilder();
+			foreach (char c in line + " ")
+			{
+				if (c == '"')
+				{
+					quoted = !quoted;
+				}
+				else if (c == ' ' && !quoted)
+				{
+					if (word.Length > 0)
+					{
+						words.Add(word.ToString());
+					}
+					word.Length = 0;
+				}
+				else
+				{
+					word.Append(c);
+				}
+			}
+			return words.ToArray();
+		}
+
+		/// <summary>Active objects in the order 'list' shows them: open screens first, then the rest.</summary>
+		private static IEnumerable<Transform> Visible()
+		{
+			var screens = UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen).SelectMany(x => x.GetComponentsInChildren<Transform>());
+			return screens.Concat(UnityEngine.Object.FindObjectsOfType<Transform>()).Distinct();
+		}
+
+		/// <summary>An active object by name or path (Parent/Child); NAME#2 is the second of that name.</summary>
+		public static GameObject Find(string name)
+		{
+			int index = 1;
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index))
+			{
+				name = name.Substring(0, hash);
+			}
+			var parts = name.Split('/');
+			var match = Visible().Where(t => t.name == parts[parts.Length - 1] && Matches(t.parent, parts, parts.Length - 2)).Skip(index - 1).FirstOrDefault();
+			if (match == null)
+			{
+				throw new ArgumentException("No object '" + name + "' on screen. Type 'list'.");
+			}
+			return match.gameObject;
+		}
+
+		private static bool Matches(Transform parent, string[] parts, int index)
+		{
+			for (; index >= 0; index--, parent = parent.parent)
+			{
+				if (parent == null || parent.name != parts[index])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>Prints the open screens with their buttons, toggles, fields and texts, and the world's pickable objects.</summary>
+		public static void List()
+		{
+			var seen = new Dictionary<string, int>();
+			foreach (var root in UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen))
+			{
+				Console.WriteLine("[" + root.name + "]");
+				foreach (var t in root.GetComponentsInChildren<Transform>())
+				{
+					var line = Describe(t.gameObject);
+					if (line != null)
+					{
+						int count;
+						seen[t.name] = count = seen.TryGetValue(t.name, out count) ? count + 1 : 1;
+						Console.WriteLine("  " + line.Replace(" " + t.name, " " + t.name + (count > 1 ? "#" + count : "")));
+					}
+				}
+			}
+			var world = UnityEngine.Object.FindObjectsOfType<Collider>()
+				.Where(x => x.GetComponentInParent<Canvas>() == null && (x.GetComponent<Clickable>() != null || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
+				.Select(x => x.name).Distinct().ToArray();
+			if (world.Length > 0)
+			{
+				Console.WriteLine("[world] " + string.Join(", ", world));
+			}
+			foreach (var label in HostGUI.Labels)
+			{
+				Console.WriteLine("[gui] " + label);
+			}
+		}
+
+		private static string Describe(GameObject go)
+		{
+			var button = go.GetComponent<Button>();
+			if (button != null)
+			{
+				return "button " + go.name + (button.interactable ? "" : " (off)");
+			}
+			var toggle = go.GetComponent<Toggle>();
+			if (toggle != null)
+			{
+				return "toggle " + go.name + (toggle.isOn ? " [x]" : " [ ]");
+			}
+			var input = go.GetComponent<InputField>();
+			if (input != null)
+			{
+				return "field " + go.name + ": " + input.text;
+			}
+			var text = go.GetComponent<TMP_Text>();
+			if (text != null && !string.IsNullOrEmpty(text.text))
+			{
+				return "text " + go.name + ": " + text.text.Replace("\n", " ");
+			}
+			var plain = go.GetComponent<Text>();
+			if (plain != null && !string.IsNullOrEmpty(plain.text))
+			{
+				return "text " + go.name + ": " + plain.text.Replace("\n", " ");
+			}
+			return null;
+		}
+
+		private static Vector2 ScreenPoint(GameObject go)
+		{
+			if (go.GetComponentInParent<Canvas>() != null || Camera.main == null)
+			{
+				return go.transform.position;
+			}
+			return Camera.main.WorldToScreenPoint(go.transform.position);
+		}
+
+		/// <summary>A tap on a world object: a touch that begins and ends on it.</summary>
+		private static bool WorldClick(GameObject go)
+		{
+			if (go.GetComponent<Collider>() == null)
+			{
+				return false;
+			}
+			var point = ScreenPoint(go);
+			HostInput.SetMousePosition(point);
+			HostInput.PressMouseButton(0);
+			HostInput.SetTouch(0, point);
+			Engine.Frame();
+			HostInput.EndTouch(0);
+			Engine.Frame();
+			return true;
+		}
+
+		/// <summary>A touch from one object onto another, over a few frames (a UI drag for screen objects).</summary>
+		private static void Drag(GameObject from, GameObject to)
+		{
+			if (from.GetComponentInParent<Canvas>() != null && HostUI.Drag(from, to))
+			{
+				return;
+			}
+			Vector2 start = ScreenPoint(from);
+			HostInput.SetMousePosition(start);
+			HostInput.SetMouseButton(0, true);
+			HostInput.SetTouch(0, start);
+			Engine.Frame();
+			Engine.Frame();
+			const int steps = 10;
+			for (int i = 1; i <= steps; i++)
+			{
+				// the target may move as the camera pans
+				var point = Vector2.Lerp(start, ScreenPoint(to), i / (float)steps);
+				HostInput.SetMousePosition(point);
+				HostInput.SetTouch(0, point);
+				Engine.Frame();
+			}
+			Engine.Frame();
+			HostInput.SetMouseButton(0, false);
+			HostInput.EndTouch(0);
+			Engine.Frame();
+		}
+
+		/// <summary>Two fingers moving apart (factor above 1) or together around the screen's centre.</summary>
+		private static void Pinch(float factor)
+		{
+			var centre = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+			float start = 100f;
+			const int steps = 10;
+			for (int i = 0; i <= steps; i++)
+			{
+				float spread = Mathf.Lerp(start, start * factor, i / (float)steps);
+				HostInput.SetTouch(0, centre - new Vector2(spread, 0));
+				HostInput.SetTouch(1, centre + new Vector2(spread, 0));
+				Engine.Frame();
+			}
+			HostInput.EndTouch(0);
+			HostInput.EndTouch(1);
+			Engine.Frame();
 		}
 	}
 }

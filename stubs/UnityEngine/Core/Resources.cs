@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Reflection;
 using System.Text.Json;
 using UnityEngine.StandIn;
 
@@ -187,6 +188,12 @@ namespace UnityEngine
 				cache[path] = asset;
 			}
 			Populate(asset, json);
+			// a loaded ScriptableObject gets OnEnable once its fields are read, as in Unity
+			MethodInfo onEnable = asset is ScriptableObject ? type.GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+			if (onEnable != null)
+			{
+				onEnable.Invoke(asset, null);
+			}
 			return asset;
 		}
 

@@ -50,7 +50,8 @@ namespace FenbeTra
 
 		public bool Exists(string name)
 		{
-			return roots.ContainsKey(name);
+			// A screen of an unloaded scene that was never shown is destroyed without OnDestroy: it compares equal to null
+			return Get(name) != null;
 		}
 
 		internal void Register(UIRoot root)

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Ratify.Player
+{
+	public static partial class Scenes
+	{
+		private static void BuildDebug(Transform canvas)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Ratify.Player
+{
+	public static partial class Scenes
+	{
+		private static void BuildGameOver()
+		{
+		}
+	}
+}

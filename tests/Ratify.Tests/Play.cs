@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Ratify.Player;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ratify.Tests
+{
+	/// <summary>Starts the game as the player does, on a fresh engine and a fresh teacher-tool folder.</summary>
+	public static class Play
+	{
+		public static string Server { get; private set; }
+
+		public static void Start(string settings = null)
+		{
+			Engine.Reset();
+			Server = Path.Combine(Path.GetTempPath(), "ratify-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Server);
+			braneVan.braneVanConnector.Folder = Server;
+			if (settings != null)
+			{
+				File.WriteAllText(Path.Combine(Server, "settings.json"), settings);
+			}
+			Program.Start();
+		}
+
+		/// <summary>Typed commands, one after another, as a person types them.</summary>
+		public static void Do(params string[] lines)
+		{
+			foreach (var line in lines)
+			{
+				Program.Execute(line);
+			}
+		}
+	}
+}
