@@ -62,8 +62,9 @@ namespace Ratify.Player
 					case "quit":
 						return false;
 					case "help":
-						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | key KEY | type NAME TEXT | wait SECONDS | quit");
+						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | key KEY | type NAME TEXT | link NAME ID | wait SECONDS | group NAME | quit");
 						Console.WriteLine("NAME is an object's name as 'list' shows it, or a path Parent/Child.");
+						Console.WriteLine("group NAME loads a scene group with the game in hand (a jump: e.g. 'group GameOver' after continuing a finished game).");
 						return true;
 					case "list":
 						List();
@@ -80,12 +81,18 @@ namespace Ratify.Player
 					case "key":
 						HostInput.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 						break;
+					case "link":
+						Report(HostUI.ClickLink(Find(words[1]), words[2]), "no such link");
+						break;
 					case "type":
-						Report(HostUI.Type(Find(words[1]), string.Join(" ", words.Skip(2))), "not an input field");
+						Report(HostUI.Type(Find(words[1]), line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()), "not an input field");
 						break;
 					case "wait":
 						Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 						return true;
+					case "group":
+						GameManager.Instance.LoadSceneGroup(words[1]);
+						break;
 					default:
 						Console.WriteLine("Unknown command '" + verb + "'. Type 'help'.");
 						return true;
@@ -177,11 +184,11 @@ namespace Ratify.Player
 			return true;
 		}
 
-		/// <summary>Prints the open screens with their buttons, toggles, fields and texts, and the world's pickable objects.</summary>
+		/// <summary>Prints the open screens (a plain UIRoot: while active) with their buttons, toggles, fields and texts, and the world's pickable objects.</summary>
 		public static void List()
 		{
 			var seen = new Dictionary<string, int>();
-			foreach (var root in UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen))
+			foreach (var root in UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen || (x.GetType() == typeof(UIRoot) && x.gameObject.activeSelf)))
 			{
 				Console.WriteLine("[" + root.name + "]");
 				foreach (var t in root.GetComponentsInChildren<Transform>())
@@ -195,10 +202,29 @@ namespace Ratify.Player
 					}
 				}
 			}
-			var world = UnityEngine.Object.FindObjectsOfType<Collider>()
-				.Where(x => x.GetComponentInParent<Canvas>() == null && (x.GetComponent<Clickable>() != null || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
-				.Select(x => x.name).Distinct().ToArray();
-			if (world.Length > 0)
+			// UI outside the screens (the debug console...)
+			foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(x => x.GetComponentInParent<Canvas>() != null && x.GetComponentInParent<UIRoot>() == null))
+			{
+				var line = Describe(t.gameObject);
+				if (line != null)
+				{
+					Console.WriteLine("[canvas] " + line);
+				}
+			}
+			// numbered as Find counts them; a token says which it is
+			var counts = new Dictionary<string, int>();
+			var world = new List<string>();
+			foreach (var x in Visible())
+			{
+				int n;
+				counts[x.name] = n = counts.TryGetValue(x.name, out n) ? n + 1 : 1;
+				if (x.GetComponent<Collider>() != null && x.GetComponentInParent<Canvas>() == null && (x.GetComponent<Clickable>() != null || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
+				{
+					var token = x.GetComponent<Token>();
+					world.Add(x.name + (n > 1 ? "#" + n : "") + (token != null && token.Data != null ? " (" + token.Data.DisplayName + ")" : ""));
+				}
+			}
+			if (world.Count > 0)
 			{
 				Console.WriteLine("[world] " + string.Join(", ", world));
 			}
@@ -214,6 +240,10 @@ namespace Ratify.Player
 			if (button != null)
 			{
 				return "button " + go.name + (button.interactable ? "" : " (off)");
+			}
+			if (go.GetComponent<UnityEngine.EventSystems.EventTrigger>() != null)
+			{
+				return "button " + go.name;
 			}
 			var toggle = go.GetComponent<Toggle>();
 			if (toggle != null)
@@ -235,16 +265,24 @@ namespace Ratify.Player
 			{
 				return "text " + go.name + ": " + plain.text.Replace("\n", " ");
 			}
+			var image = go.GetComponent<Image>();
+			if (image != null && image.sprite != null)
+			{
+				return "image " + go.name + ": " + image.sprite.name;
+			}
 			return null;
 		}
 
 		private static Vector2 ScreenPoint(GameObject go)
 		{
-			if (go.GetComponentInParent<Canvas>() != null || Camera.main == null)
+			// an overlay canvas is in pixels; a camera canvas is seen by its camera; a world object by its scene's camera
+			var canvas = go.GetComponentInParent<Canvas>();
+			var camera = canvas != null ? canvas.worldCamera : UnityEngine.Object.FindObjectsOfType<Camera>().Where(x => x.isActiveAndEnabled && x.gameObject.scene == go.scene).DefaultIfEmpty(Camera.main).First();
+			if (camera == null)
 			{
 				return go.transform.position;
 			}
-			return Camera.main.WorldToScreenPoint(go.transform.position);
+			return camera.WorldToScreenPoint(go.transform.position);
 		}
 
 		/// <summary>A tap on a world object: a touch that begins and ends on it.</summary>

@@ -1,9 +1,187 @@
+using System.Linq;
+using FenbeTra;
+using Ratify.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
 namespace Ratify.Player
 {
+	/// <summary>Shows or hides an object as its animator state begins (what the state's clip did).</summary>
+	public class Reveal : StateMachineBehaviour
+	{
+		public GameObject target;
+		public bool active;
+
+		public static Reveal Of(GameObject target, bool active)
+		{
+			var reveal = CreateInstance<Reveal>();
+			reveal.target = target;
+			reveal.active = active;
+			return reveal;
+		}
+
+		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+			target.SetActive(active);
+		}
+	}
+
 	public static partial class Scenes
 	{
+		// The desk: a plane 10 units in front of the camera, where the hand moves tokens
+		private const float Desk = 10f;
+
+		/// <summary>The editorial: the tokens (tray, hand) in the world, and on a camera canvas the pamphlet (its drop zone where a
+		/// dragged token meets it), the stance and pen-name chooser, the token inspector and the publish popups.</summary>
 		private static void BuildEditorial()
 		{
+			var desk = TokenKit(Kit.Obj("EditorialController").AddComponent<EditorialController>());
+			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
+			canvas.worldCamera = Camera.main;
+
+			// Stance buttons with their descriptions, then one toggle per pen name
+			var creator = Kit.Screen<PamphletCreator>("PamphletCreator", canvas.transform);
+			var names = Kit.Get<Pool>(creator, "namePool");
+			var group = names.gameObject.AddComponent<ToggleGroup>();
+			var name = Kit.Obj("Name", names, false).AddComponent<Toggle>();
+			Kit.Set(name, "m_Group", group);
+			Kit.Obj("Text", name).AddComponent<TextMeshProUGUI>();
+			Kit.Set(names, "template", name.gameObject);
+
+			// The inspector's tutorial text: a string reference with glossary links
+			var inspector = Kit.Screen<TokenInspector>("TokenInspector", canvas.transform);
+			var linker = Kit.Obj("GlossaryLinker", Kit.Get<GameObject>(inspector, "tutorialContainer").transform);
+			Kit.Set(linker.AddComponent<GlossaryLinker>(), "content", linker.AddComponent<StringReference>().GetComponent<TextMeshProUGUI>());
+
+			// Publish, and the popups the animator's states show: "BadOn", "ConfirmOn", "Off" (both hidden)
+			var editorial = Kit.Obj("Editorial", canvas, false).AddComponent<Editorial>();
+			Kit.Set(editorial, "tokenInspector", inspector);
+			var popup = Kit.Obj("Popup", editorial, false).AddComponent<Animator>();
+			Kit.Set(editorial, "popupAnimator", popup);
+			var bad = Part(popup, "BadPamphletPopup", "dismissBadPampletButton", "Your pamphlet has no article for your side. Add one.", editorial);
+			var confirm = Part(popup, "ConfirmPopup", "confirmPublishButton", "Publish this pamphlet?", editorial);
+			Kit.Set(editorial, "cancelPublishButton", Kit.Obj("cancelPublishButton", confirm.transform).AddComponent<Button>());
+			AnimatorStates.Add(popup, "BadOn", Reveal.Of(bad, true));
+			AnimatorStates.Add(popup, "ConfirmOn", Reveal.Of(confirm, true));
+			Kit.States(popup, "Off");
+			AnimatorStates.Add(popup, "Off", Reveal.Of(bad, false), Reveal.Of(confirm, false));
+			Kit.Fill(editorial);
+
+			// The pamphlet: sections go in the scroll content before the drop-zone section (hidden when full) and the footer
+			var pamphlet = Kit.Obj("Pamplet", canvas, false).AddComponent<Pamplet>();
+			var scroll = Kit.Obj("scrollRect", pamphlet).AddComponent<ScrollRect>();
+			scroll.content = (RectTransform)Kit.Obj("Content", scroll).AddComponent<RectTransform>();
+			var section = (RectTransform)Kit.Obj("dropzoneSection", scroll.content).AddComponent<RectTransform>();
+			section.gameObject.AddComponent<CanvasGroup>();
+			section.sizeDelta = new Vector2(400f, 150f);
+			var zone = Kit.Obj("DropZone", section);
+			zone.transform.position = desk.TransformPoint(new Vector3(0f, 1.5f, Desk));
+			var box = zone.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(8f, 4f, 6f);
+			var dropzone = zone.AddComponent<PampletDropzone>();
+			Kit.Set(dropzone, "dropzone", zone.AddComponent<Dropzone>());
+			Kit.Set(dropzone, "inkFx", new ParticleSystem[0]);
+			Kit.Fill(dropzone);
+			Kit.Set(pamphlet, "scrollRect", scroll);
+			Kit.Set(pamphlet, "pampletDropzone", dropzone);
+			Kit.Set(pamphlet, "dropzoneSection", section);
+			Kit.Set(pamphlet, "footer", Kit.Obj("footer", scroll.content));
+			Kit.Set(pamphlet, "tokenSectionPrefabs", Enumerable.Range(0, 3).Select(ArticlePrefab).ToArray());
+			Kit.Fill(pamphlet);
+			Kit.Get<TextMeshProUGUI>(pamphlet, "pampletAuthor").text = "by {0}, {1}";
+		}
+
+		// A popup of the editorial: its message and its button
+		private static GameObject Part(Component parent, string name, string button, string message, Editorial editorial)
+		{
+			var go = Kit.Obj(name, parent, false);
+			Kit.Obj("message", go.transform).AddComponent<TextMeshProUGUI>().text = message;
+			Kit.Set(editorial, button, Kit.Obj(button, go.transform).AddComponent<Button>());
+			return go;
+		}
+
+		// A pamphlet section for a token tier: its title, copy, tier image, remove button, ink effect, and the layout it animates
+		private static PampletSection ArticlePrefab(int tier)
+		{
+			var go = Engine.CreatePrefab("Article");
+			go.AddComponent<RectTransform>();
+			go.AddComponent<CanvasGroup>();
+			go.AddComponent<VerticalLayoutGroup>();
+			go.AddComponent<ContentSizeFitter>();
+			go.AddComponent<LayoutElement>();
+			var article = go.AddComponent<PampletSection>();
+			Kit.Set(article, "title", Engine.CreatePrefab("title", go.transform).AddComponent<TextMeshProUGUI>());
+			Kit.Set(article, "content", Engine.CreatePrefab("content", go.transform).AddComponent<TextMeshProUGUI>());
+			Kit.Set(article, "tierImage", Engine.CreatePrefab("tierImage", go.transform).AddComponent<Image>());
+			Kit.Set(article, "removeButton", Engine.CreatePrefab("removeButton", go.transform).AddComponent<EventTrigger>());
+			Kit.Set(article, "inkEffect", Engine.CreatePrefab("inkEffect", go.transform));
+			return article;
+		}
+
+		/// <summary>The token factory (a pool of token objects), the tray with its slots, and the hand, on a desk in front of the
+		/// camera; put in the controller's fields tokenFactory, tray and hand (the Interview and Editorial controllers). Returns the desk.</summary>
+		internal static Transform TokenKit(MonoBehaviour controller)
+		{
+			var camera = Camera.main;
+			var desk = Kit.Obj("Desk").transform;
+			desk.position = camera.transform.position;
+			desk.rotation = camera.transform.rotation;
+
+			// The pool sits on the factory: Token.Refresh finds the factory through its pool
+			var factory = Kit.Obj("TokenFactory", desk).AddComponent<TokenFactory>();
+			var pool = factory.gameObject.AddComponent<Pool>();
+			Kit.Set(factory, "pool", pool);
+			Kit.Set(factory, "tierMaterials", Enumerable.Range(0, 3).Select(i => Resources.Load<Material>("Materials/TokenTier" + i)).ToArray());
+			var token = Kit.Prefab<Token>("Token", factory.transform);
+			token.gameObject.layer = LayerMask.NameToLayer("Grabbable");
+			token.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.3f);
+			Kit.Get<MeshRenderer>(token, "mesh").gameObject.AddComponent<MaterialColor>();
+			var sheen = Kit.States(Kit.Get<Animator>(token, "sheenEffect"), "Complete");
+			AnimatorStates.SetDefault(sheen, "Complete");
+			Kit.Set(pool, "template", token.gameObject);
+
+			// The tray along the bottom: tokens 1.5 apart in its container (which holds the divider), a slot under each
+			var tray = Kit.Obj("TokenTray", desk).AddComponent<TokenTray>();
+			tray.transform.localPosition = new Vector3(0f, -4f, Desk);
+			var container = Kit.Obj("container", tray);
+			var tokens = Kit.Obj("tokenContainer", container.transform);
+			Kit.Set(tray, "container", container);
+			Kit.Set(tray, "tokenContainer", tokens);
+			Kit.Set(tray, "divider", Kit.Obj("divider", tokens.transform));
+			Kit.Set(tray, "activeSlots", Kit.Obj("activeSlots", tray));
+			var slots = Kit.Obj("slotPool", tray).AddComponent<Pool>();
+			var slot = Kit.Obj("Slot", slots, false);
+			var hit = Kit.Obj("SlotCollider", slot.transform);
+			hit.layer = LayerMask.NameToLayer("TokenSlot");
+			hit.AddComponent<BoxCollider>().size = new Vector3(1.4f, 1.4f, 0.3f);
+			Kit.Set(slots, "template", slot);
+			Kit.Set(tray, "slotPool", slots);
+			var zone = Kit.Obj("trayZone", tray);
+			var box = zone.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(20f, 2.5f, 6f);
+			Kit.Set(tray, "tokenDropzone", zone.AddComponent<Dropzone>());
+			Kit.Set(tray, "handTrigger", zone.AddComponent<HandTrigger>());
+			Kit.Set(tray, "targetCamera", camera);
+			Kit.Set(tray, "tokenSpacing", 1.5f);
+			Kit.Fill(tray);
+
+			// The hand follows the touch on the desk's plane
+			var hand = Kit.Obj("Hand", desk).AddComponent<Hand>();
+			hand.GetComponent<Rigidbody>().isKinematic = true;
+			hand.gameObject.AddComponent<SphereCollider>().radius = 0.2f;
+			Kit.Set(hand, "targetCamera", camera);
+			Kit.Set(hand, "planeDir", desk.rotation * Vector3.back);
+			Kit.Set(hand, "planePos", desk.TransformPoint(new Vector3(0f, 0f, Desk)));
+
+			Kit.Set(controller, "tokenFactory", factory);
+			Kit.Set(controller, "tray", tray);
+			Kit.Set(controller, "hand", hand);
+			return desk;
 		}
 	}
 }

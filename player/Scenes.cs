@@ -102,7 +102,10 @@ namespace Ratify.Player
 			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
 			var splash = Kit.Screen<Splash>("Splash", canvas.transform);
 			Kit.Set(Kit.Get<SplashSequence>(splash, "splashSequence"), "m_Logos", new[] { Kit.Obj("Logo", splash) });
-			Kit.Screen<Titlescreen>("Titlescreen", canvas.transform);
+			// The title's on/off timelines (editor assets): it hides when the off one stops
+			var title = Kit.Screen<Titlescreen>("Titlescreen", canvas.transform);
+			Kit.Get<UnityEngine.Playables.PlayableDirector>(title, "onTimeline").playableAsset = Kit.Timeline(0.5f);
+			Kit.Get<UnityEngine.Playables.PlayableDirector>(title, "offTimeline").playableAsset = Kit.Timeline(0.5f);
 			Kit.Screen<Credits>("Credits", canvas.transform);
 			Kit.Screen<ModeSelect>("ModeSelect", canvas.transform);
 			Kit.Screen<NewGamePopup>("NewGameConfirmPopup", canvas.transform);
@@ -116,8 +119,14 @@ namespace Ratify.Player
 			Kit.Obj("Image", pawn).AddComponent<Image>();
 			Kit.Set(pool, "template", pawn.gameObject);
 
-			Kit.Screen<DisconnectedNewUI>("DisconnectedNew", canvas.transform).gameObject.AddComponent<UIRoot>();
-			Kit.Screen<DisconnectedLoadUI>("DisconnectedLoad", canvas.transform).gameObject.AddComponent<UIRoot>();
+			// The popups' messages (editor texts), so that 'list' tells which part shows
+			foreach (var popup in new Component[] { Kit.Screen<DisconnectedNewUI>("DisconnectedNew", canvas.transform), Kit.Screen<DisconnectedLoadUI>("DisconnectedLoad", canvas.transform) })
+			{
+				popup.gameObject.AddComponent<UIRoot>();
+				Kit.Obj("notice", Kit.Get<GameObject>(popup, "content").transform).AddComponent<Text>().text = "The server cannot be reached.";
+				Kit.Obj("notice", Kit.Get<GameObject>(popup, "failedContent").transform).AddComponent<Text>().text = "Reconnecting failed.";
+				Kit.Obj("notice", Kit.Get<GameObject>(popup, "reconnecting").transform).AddComponent<Text>().text = "Reconnecting...";
+			}
 		}
 	}
 }

@@ -156,36 +156,7 @@ namespace BeauData
 
 		public void ObjectArray<T>(string inKey, ref List<T> ioObjects) where T : ISerializedObject
 		{
-			if (!m_Reading)
-			{
-				if (ioObjects == null)
-				{
-					m_Node.Set(inKey, new JSON());
-					return;
-				}
-				JSON array = JSON.CreateArray();
-				foreach (T obj in ioObjects)
-				{
-					array.Add(WriteObject(obj));
-				}
-				m_Node.Set(inKey, array);
-				return;
-			}
-
-			JSON node;
-			if (!TryRead(inKey, out node))
-				return;
-			if (node.IsNull)
-			{
-				ioObjects = null;
-				return;
-			}
-			List<T> objects = new List<T>();
-			foreach (JSON item in Elements(node))
-			{
-				objects.Add(ReadObject<T>(item));
-			}
-			ioObjects = objects;
+			ValueArray(inKey, ref ioObjects, (x) => WriteObject(x), (n) => ReadObject<T>(n));
 		}
 
 		// Writes an object as a JSON object; its type is stored when it is not the declared one.

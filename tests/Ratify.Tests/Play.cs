@@ -26,6 +26,13 @@ namespace Ratify.Tests
 			Program.Start();
 		}
 
+		/// <summary>Starts the game again on a fresh engine, keeping the teacher-tool folder (its saves).</summary>
+		public static void Restart()
+		{
+			Engine.Reset();
+			Program.Start();
+		}
+
 		/// <summary>Typed commands, one after another, as a person types them.</summary>
 		public static void Do(params string[] lines)
 		{

@@ -5,7 +5,8 @@
 //   In a prefab's JSON the same is the Animator's "m_States": [{"name": "Off", "behaviours": [{"$type": ...}]}] and
 //   "m_DefaultState". Instantiate gives the copy its own copies of the behaviours.
 // - A parameter leads to a state: with a trailing "Trigger" left aside, a name ending in "On" or "Off" (any case) leads to
-//   the state "On" or "Off", any other name to the state of that very name ("hoverOff" -> "Off", "TokenDrop" -> "TokenDrop").
+//   the state "On" or "Off", any other name to the state of that very name ("hoverOff" -> "Off", "TokenDrop" -> "TokenDrop");
+//   a trigger whose very name the animator has as a state leads there ("BadOn" -> "BadOn" if given, else "On").
 // - SetTrigger(p) asks for p's state; the animator takes it in its next Update, one trigger per frame, in order;
 //   ResetTrigger(p) takes a waiting trigger back. A trigger set while the animator is not active and enabled is dropped.
 // - SetBool(p, value) acts only when the value changes: true asks for p's state, false for the default state.
@@ -158,7 +159,7 @@ namespace UnityEngine
 			}
 			else if (triggers.Count > 0)
 			{
-				next = StateFor(triggers[0]);
+				next = RuntimeStates().Exists(s => s.name == triggers[0]) ? triggers[0] : StateFor(triggers[0]);
 				triggers.RemoveAt(0);
 			}
 			State nextState = next != null ? RuntimeStates().Find(s => s.name == next) : null;

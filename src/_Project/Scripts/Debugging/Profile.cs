@@ -19,12 +19,13 @@ namespace Pelnono.Debugging
             public void Dispose()
             {
                 m_Stopwatch.Stop();
+                Log.Msg("[Profile] {0}: {1}ms", m_Name, m_Stopwatch.ElapsedMilliseconds);
             }
         }
 
         public static IDisposable Time(string inName)
         {
-            return null;
+            return new Timer(inName);
         }
     }
 }
