@@ -62,7 +62,7 @@ namespace Ratify.Player
 					case "quit":
 						return false;
 					case "help":
-						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | key KEY | type NAME TEXT | link NAME ID | wait SECONDS | group NAME | quit");
+						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | slide NAME VALUE | key KEY | type NAME TEXT | link NAME ID | wait SECONDS | group NAME | quit");
 						Console.WriteLine("NAME is an object's name as 'list' shows it, or a path Parent/Child.");
 						Console.WriteLine("group NAME loads a scene group with the game in hand (a jump: e.g. 'group GameOver' after continuing a finished game).");
 						return true;
@@ -86,6 +86,14 @@ namespace Ratify.Player
 						break;
 					case "type":
 						Report(HostUI.Type(Find(words[1]), line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()), "not an input field");
+						break;
+					case "slide":
+						var bar = Find(words[1]).GetComponent<Scrollbar>();
+						Report(bar != null && bar.interactable, "not a slider");
+						if (bar != null && bar.interactable)
+						{
+							bar.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+						}
 						break;
 					case "wait":
 						Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
@@ -218,10 +226,12 @@ namespace Ratify.Player
 			{
 				int n;
 				counts[x.name] = n = counts.TryGetValue(x.name, out n) ? n + 1 : 1;
-				if (x.GetComponent<Collider>() != null && x.GetComponentInParent<Canvas>() == null && (x.GetComponent<Clickable>() != null || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
+				if (x.GetComponent<Collider>() != null && ((x.GetComponentInParent<Canvas>() == null && x.GetComponent<Clickable>() != null) || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
 				{
 					var token = x.GetComponent<Token>();
-					world.Add(x.name + (n > 1 ? "#" + n : "") + (token != null && token.Data != null ? " (" + token.Data.DisplayName + ")" : ""));
+					var npc = x.GetComponent<NPCPawn>();
+					world.Add(x.name + (n > 1 ? "#" + n : "") + (token != null && token.Data != null ? " (" + token.Data.DisplayName + ")" : "")
+						+ (npc != null && npc.Context != null ? " (" + npc.Context.Character.DisplayName + ")" : ""));
 				}
 			}
 			if (world.Count > 0)

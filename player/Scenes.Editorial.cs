@@ -32,13 +32,13 @@ namespace Ratify.Player
 	public static partial class Scenes
 	{
 		// The desk: a plane 10 units in front of the camera, where the hand moves tokens
-		private const float Desk = 10f;
+		private const float EdDesk = 10f;
 
 		/// <summary>The editorial: the tokens (tray, hand) in the world, and on a camera canvas the pamphlet (its drop zone where a
 		/// dragged token meets it), the stance and pen-name chooser, the token inspector and the publish popups.</summary>
 		private static void BuildEditorial()
 		{
-			var desk = TokenKit(Kit.Obj("EditorialController").AddComponent<EditorialController>());
+			var desk = EdTokens(Kit.Obj("EditorialController").AddComponent<EditorialController>());
 			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
 			canvas.worldCamera = Camera.main;
 
@@ -61,8 +61,8 @@ namespace Ratify.Player
 			Kit.Set(editorial, "tokenInspector", inspector);
 			var popup = Kit.Obj("Popup", editorial, false).AddComponent<Animator>();
 			Kit.Set(editorial, "popupAnimator", popup);
-			var bad = Part(popup, "BadPamphletPopup", "dismissBadPampletButton", "Your pamphlet has no article for your side. Add one.", editorial);
-			var confirm = Part(popup, "ConfirmPopup", "confirmPublishButton", "Publish this pamphlet?", editorial);
+			var bad = EdPopup(popup, "BadPamphletPopup", "dismissBadPampletButton", "Your pamphlet has no article for your side. Add one.", editorial);
+			var confirm = EdPopup(popup, "ConfirmPopup", "confirmPublishButton", "Publish this pamphlet?", editorial);
 			Kit.Set(editorial, "cancelPublishButton", Kit.Obj("cancelPublishButton", confirm.transform).AddComponent<Button>());
 			AnimatorStates.Add(popup, "BadOn", Reveal.Of(bad, true));
 			AnimatorStates.Add(popup, "ConfirmOn", Reveal.Of(confirm, true));
@@ -70,33 +70,34 @@ namespace Ratify.Player
 			AnimatorStates.Add(popup, "Off", Reveal.Of(bad, false), Reveal.Of(confirm, false));
 			Kit.Fill(editorial);
 
-			// The pamphlet: sections go in the scroll content before the drop-zone section (hidden when full) and the footer
+			// The pamphlet: sections go in the scroll content before the drop zone (its section, with the article count; hidden when
+			// full) and the footer
 			var pamphlet = Kit.Obj("Pamplet", canvas, false).AddComponent<Pamplet>();
 			var scroll = Kit.Obj("scrollRect", pamphlet).AddComponent<ScrollRect>();
 			scroll.content = (RectTransform)Kit.Obj("Content", scroll).AddComponent<RectTransform>();
-			var section = (RectTransform)Kit.Obj("dropzoneSection", scroll.content).AddComponent<RectTransform>();
+			var section = (RectTransform)Kit.Obj("DropZone", scroll.content).AddComponent<RectTransform>();
 			section.gameObject.AddComponent<CanvasGroup>();
 			section.sizeDelta = new Vector2(400f, 150f);
-			var zone = Kit.Obj("DropZone", section);
-			zone.transform.position = desk.TransformPoint(new Vector3(0f, 1.5f, Desk));
-			var box = zone.AddComponent<BoxCollider>();
+			section.position = desk.TransformPoint(new Vector3(0f, 1.5f, EdDesk));
+			var box = section.gameObject.AddComponent<BoxCollider>();
 			box.isTrigger = true;
 			box.size = new Vector3(8f, 4f, 6f);
-			var dropzone = zone.AddComponent<PampletDropzone>();
-			Kit.Set(dropzone, "dropzone", zone.AddComponent<Dropzone>());
+			var dropzone = section.gameObject.AddComponent<PampletDropzone>();
+			Kit.Set(dropzone, "dropzone", section.gameObject.AddComponent<Dropzone>());
 			Kit.Set(dropzone, "inkFx", new ParticleSystem[0]);
 			Kit.Fill(dropzone);
 			Kit.Set(pamphlet, "scrollRect", scroll);
 			Kit.Set(pamphlet, "pampletDropzone", dropzone);
 			Kit.Set(pamphlet, "dropzoneSection", section);
+			Kit.Set(pamphlet, "articleCountText", Kit.Obj("articleCountText", section).AddComponent<TextMeshProUGUI>());
 			Kit.Set(pamphlet, "footer", Kit.Obj("footer", scroll.content));
-			Kit.Set(pamphlet, "tokenSectionPrefabs", Enumerable.Range(0, 3).Select(ArticlePrefab).ToArray());
+			Kit.Set(pamphlet, "tokenSectionPrefabs", Enumerable.Range(0, 3).Select(EdArticle).ToArray());
 			Kit.Fill(pamphlet);
 			Kit.Get<TextMeshProUGUI>(pamphlet, "pampletAuthor").text = "by {0}, {1}";
 		}
 
 		// A popup of the editorial: its message and its button
-		private static GameObject Part(Component parent, string name, string button, string message, Editorial editorial)
+		private static GameObject EdPopup(Component parent, string name, string button, string message, Editorial editorial)
 		{
 			var go = Kit.Obj(name, parent, false);
 			Kit.Obj("message", go.transform).AddComponent<TextMeshProUGUI>().text = message;
@@ -105,7 +106,7 @@ namespace Ratify.Player
 		}
 
 		// A pamphlet section for a token tier: its title, copy, tier image, remove button, ink effect, and the layout it animates
-		private static PampletSection ArticlePrefab(int tier)
+		private static PampletSection EdArticle(int tier)
 		{
 			var go = Engine.CreatePrefab("Article");
 			go.AddComponent<RectTransform>();
@@ -123,8 +124,8 @@ namespace Ratify.Player
 		}
 
 		/// <summary>The token factory (a pool of token objects), the tray with its slots, and the hand, on a desk in front of the
-		/// camera; put in the controller's fields tokenFactory, tray and hand (the Interview and Editorial controllers). Returns the desk.</summary>
-		internal static Transform TokenKit(MonoBehaviour controller)
+		/// camera, in the controller's fields tokenFactory, tray and hand. Returns the desk.</summary>
+		private static Transform EdTokens(MonoBehaviour controller)
 		{
 			var camera = Camera.main;
 			var desk = Kit.Obj("Desk").transform;
@@ -146,7 +147,7 @@ namespace Ratify.Player
 
 			// The tray along the bottom: tokens 1.5 apart in its container (which holds the divider), a slot under each
 			var tray = Kit.Obj("TokenTray", desk).AddComponent<TokenTray>();
-			tray.transform.localPosition = new Vector3(0f, -4f, Desk);
+			tray.transform.localPosition = new Vector3(0f, -4f, EdDesk);
 			var container = Kit.Obj("container", tray);
 			var tokens = Kit.Obj("tokenContainer", container.transform);
 			Kit.Set(tray, "container", container);
@@ -176,7 +177,7 @@ namespace Ratify.Player
 			hand.gameObject.AddComponent<SphereCollider>().radius = 0.2f;
 			Kit.Set(hand, "targetCamera", camera);
 			Kit.Set(hand, "planeDir", desk.rotation * Vector3.back);
-			Kit.Set(hand, "planePos", desk.TransformPoint(new Vector3(0f, 0f, Desk)));
+			Kit.Set(hand, "planePos", desk.TransformPoint(new Vector3(0f, 0f, EdDesk)));
 
 			Kit.Set(controller, "tokenFactory", factory);
 			Kit.Set(controller, "tray", tray);

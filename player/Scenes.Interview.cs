@@ -68,7 +68,7 @@ namespace Ratify.Player
 			slotHit.AddComponent<BoxCollider>().size = Vector3.one * 0.7f;
 			var zone = Kit.Obj("Tray", container.transform);
 			var box = zone.AddComponent<BoxCollider>();
-			box.size = new Vector3(8f, 1.2f, 1f);
+			box.size = new Vector3(8f, 1.2f, 3f);
 			box.isTrigger = true;
 			Kit.Set(tray, "targetCamera", camera);
 			Kit.Set(tray, "container", container);
@@ -123,6 +123,7 @@ namespace Ratify.Player
 
 				var deposit = Kit.Obj("Deposit" + n, fade.transform, false).AddComponent<InterviewTokenDeposit>();
 				Kit.Set(deposit, "tokenSlot", IvSlot("Slot" + n, deposit.transform, 60f));
+				Kit.Set(deposit, "tokenName", Kit.Obj("Deposit" + n, deposit).AddComponent<TextMeshProUGUI>());
 				Kit.Fill(deposit);
 
 				var award = Kit.Obj("Award" + n, fade.transform, false);
@@ -217,7 +218,8 @@ namespace Ratify.Player
 		{
 			var slot = Kit.Obj(name, parent);
 			var box = slot.AddComponent<BoxCollider>();
-			box.size = Vector3.one * size;
+			// deep, so that it meets a token that the tray lifts toward the camera while it is held
+			box.size = new Vector3(size, size, size * 5f);
 			box.isTrigger = true;
 			return slot.AddComponent<TokenSlot>();
 		}

@@ -58,6 +58,7 @@ namespace Ratify.Tests
 			Play.Start();
 			Play.Do(NewGame);
 			Assert.True(SceneManager.GetSceneByName("Map").isLoaded);
+			Assert.Empty(Directory.GetFiles(Play.Server, "save.txt", SearchOption.AllDirectories));
 			Restart();
 			Assert.Equal("Anonymous User", Find<WebManager>().UserDisplayName);
 			Assert.Throws<ArgumentException>(() => Program.Find("continueButton"));
@@ -90,7 +91,7 @@ namespace Ratify.Tests
 			// a scene change saves and commits the stats set meanwhile
 			Find<WebManager>().SetStat("best_press_range", 4);
 			Run(GameManager.Instance.SaveGame());
-			Assert.Contains("\"best_press_range\"", File.ReadAllText(Path.Combine(Play.Server, "alice", "stats.json")));
+			Assert.Contains("\"best_press_range\":4", File.ReadAllText(Path.Combine(Play.Server, "alice", "stats.json")));
 
 			Restart();
 			Same(session, Find<SaveManager>().CachedSave, "Session");

@@ -531,7 +531,7 @@ namespace Ratify
                     {
                         popupUI.OnClose -= conventionsClosedHandler;
 
-                        Sprite npcSprite = map.States[0].GetComponentInChildren<NPCPawn>(true).GetComponentInChildren<SpriteRenderer>().sprite;
+                        Sprite npcSprite = map.States[0].GetComponentInChildren<NPCPawn>(true).GetComponentInChildren<SpriteRenderer>(true).sprite;
                         popupUI.SetContent(npcSprite,
                             GameManager.Instance.Strings.Get("Tutorial/Character/Header"),
                             GameManager.Instance.Strings.Get("Tutorial/Character/Body"));
@@ -547,7 +547,7 @@ namespace Ratify
                     {
                         timelinePopup.OnClose -= timelineClosedHandler;
 
-                        Sprite conventionSprite = map.States[0].GetComponentInChildren<ConventionPawn>(true).GetComponentInChildren<SpriteRenderer>().sprite;
+                        Sprite conventionSprite = map.States[0].GetComponentInChildren<ConventionPawn>(true).GetComponentInChildren<SpriteRenderer>(true).sprite;
                         popupUI.SetContent(conventionSprite,
                             GameManager.Instance.Strings.Get("Tutorial/Convention/Header"),
                             GameManager.Instance.Strings.GetFormat("Tutorial/Convention/Body", conventionRound[0].DisplayName));
@@ -1534,7 +1534,7 @@ namespace Ratify
         private void ShowPamphletCreationPopup()
         {
             // Show popup with message about making a pamphlet
-            Sprite sprite = pressPawn.GetComponentInChildren<SpriteRenderer>().sprite;
+            Sprite sprite = pressPawn.GetComponentInChildren<SpriteRenderer>(true).sprite;
             string body = session.Round == 0 ?
                 GameManager.Instance.Strings.Get("Tutorial/Pamphlet/Body1") :
                 GameManager.Instance.Strings.Get("Tutorial/Pamphlet/Body2");

@@ -61,7 +61,7 @@ namespace Ratify.UI {
             foreach (var state in orderedStates) {
                 var go = this.statePool.Create();
 
-                var text = go.transform.GetComponentInChildren<TextMeshProUGUI>();
+                var text = go.transform.GetComponentInChildren<TextMeshProUGUI>(true);
                 text.text = state.Abbreviation;
 
                 this.SetType(go, StateType.Neutral);

@@ -53,7 +53,7 @@ namespace Ratify.UI
 
         protected override void HandleInitialize()
         {
-            printButton.gameObject.SetActive(false);
+            printButton.onClick.AddListener(() => StartCoroutine(Print_CR()));
 
             popupClose.onClick.AddListener(() =>
             {
