@@ -55,14 +55,25 @@ namespace Ratify.Player
 		{
 			var words = Split(line);
 			string verb = words[0].ToLowerInvariant();
+			if (holding && verb != "list")
+			{
+				// the next command first lets go of a held touch
+				holding = false;
+				HostInput.SetMouseButton(0, false);
+				HostInput.EndTouch(0);
+				Engine.Frame();
+			}
 			try
 			{
 				switch (verb)
 				{
+					case "hold":
+						Hold(Find(words[1]));
+						break;
 					case "quit":
 						return false;
 					case "help":
-						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | slide NAME VALUE | key KEY | type NAME TEXT | link NAME ID | wait SECONDS | group NAME | quit");
+						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | slide NAME VALUE | key KEY | type NAME TEXT | link NAME ID | hold NAME | wait SECONDS | group NAME | quit");
 						Console.WriteLine("NAME is an object's name as 'list' shows it, or a path Parent/Child.");
 						Console.WriteLine("group NAME loads a scene group with the game in hand (a jump: e.g. 'group GameOver' after continuing a finished game).");
 						return true;
@@ -293,6 +304,18 @@ namespace Ratify.Player
 				return go.transform.position;
 			}
 			return camera.WorldToScreenPoint(go.transform.position);
+		}
+
+		private static bool holding;
+
+		/// <summary>A touch that begins on an object and stays down until the next command (other than 'list').</summary>
+		private static void Hold(GameObject go)
+		{
+			var point = ScreenPoint(go);
+			HostInput.SetMousePosition(point);
+			HostInput.SetMouseButton(0, true);
+			HostInput.SetTouch(0, point);
+			holding = true;
 		}
 
 		/// <summary>A tap on a world object: a touch that begins and ends on it.</summary>

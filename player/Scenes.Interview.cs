@@ -193,7 +193,7 @@ namespace Ratify.Player
 			var topics = IvPool("entryPool", help.gameObject, topic);
 			Kit.Set(topicToggle, "m_Group", topics.gameObject.AddComponent<ToggleGroup>());
 			Kit.Set(help, "entryPool", topics);
-			Kit.Set(help, "content", IvLinked(Kit.Obj("content", help).AddComponent<TextMeshProUGUI>()));
+			Kit.Set(help, "content", IvLinked(Kit.Obj("helpText", help).AddComponent<TextMeshProUGUI>()));
 			Kit.Set(help, "transcriptLayout", Kit.Obj("transcriptLayout", help).AddComponent<VerticalLayoutGroup>());
 			Kit.Fill(help);
 

@@ -117,6 +117,7 @@ namespace Ratify.Player
 			Kit.Set(edge, "moveTarget", target);
 			edge.enabled = false;
 			Kit.Set(director, "freelookTarget", target.transform);
+			Kit.Set(director, "touchZoomSensitivity", 0.001f);
 			Kit.Set(director, "freelookCamera", freelook);
 			Kit.Fill(director);
 			var bindings = new Dictionary<string, UnityEngine.Object> { { "Friend", friend.gameObject }, { "Player", player }, { "Opponent", opponent }, { "Press", press } };
@@ -329,10 +330,8 @@ namespace Ratify.Player
 			var mapUI = Kit.Obj("Map", canvas, false).AddComponent<Ratify.UI.Map>();
 			var overlay = Kit.Obj("PressOverlay", mapUI, false);
 			var choose = Kit.Obj("chooseStateButton", overlay).AddComponent<Button>();
-			var show = ScriptableObject.CreateInstance<ShowOnEnter>();
-			show.target = choose.gameObject;
 			Kit.States(overlay.AddComponent<Animator>(), "Off");
-			UnityEngine.StandIn.AnimatorStates.Add(overlay.GetComponent<Animator>(), "On", show);
+			UnityEngine.StandIn.AnimatorStates.Add(overlay.GetComponent<Animator>(), "On", Reveal.Of(choose.gameObject, true));
 			Kit.Set(mapUI, "chooseStateButton", choose);
 			Kit.Set(mapUI, "interviewIcons", Enumerable.Range(1, 3).Select(i => Kit.Obj("Interviewed" + i, mapUI).AddComponent<Image>()).ToArray());
 			Kit.Fill(mapUI);
@@ -423,17 +422,6 @@ namespace Ratify.Player
 			template.transform.SetAsFirstSibling();
 			Kit.Set(pool, "template", template);
 			return template;
-		}
-
-		/// <summary>What an animation clip that keys an object's active flag does: shows it when its state is entered.</summary>
-		private class ShowOnEnter : StateMachineBehaviour
-		{
-			public GameObject target;
-
-			public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-			{
-				target.SetActive(true);
-			}
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace Ratify.UI
                 var object_ = entryPool.Create();
                 object_.transform.SetAsLastSibling();
 
-                var text = object_.GetComponentInChildren<TextMeshProUGUI>();
+                var text = object_.GetComponentInChildren<TextMeshProUGUI>(true);
                 text.text = entry.Title;
 
                 var thumbnail = object_.transform.Find("Thumbnail").GetComponent<Image>();
