@@ -73,9 +73,8 @@ namespace Ratify.Player
 					case "quit":
 						return false;
 					case "help":
-						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | slide NAME VALUE | key KEY | type NAME TEXT | link NAME ID | hold NAME | wait SECONDS | group NAME | quit");
+						Console.WriteLine("list | click NAME | drag NAME NAME | pinch FACTOR | slide NAME VALUE | key KEY | type NAME TEXT | link NAME ID | hold NAME | wait SECONDS | quit");
 						Console.WriteLine("NAME is an object's name as 'list' shows it, or a path Parent/Child.");
-						Console.WriteLine("group NAME loads a scene group with the game in hand (a jump: e.g. 'group GameOver' after continuing a finished game).");
 						return true;
 					case "list":
 						List();
@@ -109,9 +108,6 @@ namespace Ratify.Player
 					case "wait":
 						Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 						return true;
-					case "group":
-						GameManager.Instance.LoadSceneGroup(words[1]);
-						break;
 					default:
 						Console.WriteLine("Unknown command '" + verb + "'. Type 'help'.");
 						return true;

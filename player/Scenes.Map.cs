@@ -36,7 +36,8 @@ namespace Ratify.Player
 			"IntroConventions 2 hold a:Convention1 n:Convention1Anim n:Popup1 n:PopupUnknown1 c:ConventionFocus1 u:MapPopup@1",
 			"IntroInterviews 2 hold a:Interview#*2 n:Interview#Anim*2 c:NPCFocus#*2 u:MapPopup@1",
 			"NewInterview 2 a:Interviewee n:IntervieweeAnim c:NewInterviewee",
-			"OpponentIntro 2 hold a:Opponent u:MapHelper@1.5",
+			// the helper opens as the intro ends: closed sooner, it would cut off the intro's end (the opponent joins the legend)
+			"OpponentIntro 2 hold a:Opponent u:MapHelper@2",
 			"OpponentMove 5 l:Focus@0+1 l:Move@1+1 l:Distribute@2+0.5 l:Reveal@2.5+1 l:Change@3.5+1 l:Close@4.5+0.5",
 			"Press 1 a:Press",
 			"RoundSetup 3 a:Convention#*3 n:Convention#Anim*3 n:Popup#*3 n:PopupUnknown#*3 a:Interview#*3 n:Interview#Anim*3 c:ConventionFocus#*3 c:NPCFocus#*3 l:Conventions@0.5+0.1 l:Interviews@1.5+0.1",

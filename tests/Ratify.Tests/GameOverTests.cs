@@ -24,21 +24,28 @@ namespace Ratify.Tests
 			return Program.Find(name).GetComponent<TMP_Text>().text;
 		}
 
-		/// <summary>Signed in, continues the prepared save of a finished game (Saves/Finished.json) from the title.</summary>
+		/// <summary>Signed in, continues from the title the prepared save of a game saved at its outro (Saves/Finished.json: every
+		/// state decided, the friend's outro interview to play).</summary>
 		private static void ContinueFinishedGame([CallerFilePath] string here = null)
 		{
 			Play.Start(Settings(true));
 			Directory.CreateDirectory(Path.Combine(Play.Server, "alice"));
 			File.Copy(Path.Combine(Path.GetDirectoryName(here), "Saves", "Finished.json"), Path.Combine(Play.Server, "alice", "save.txt"));
 			Play.Restart();
-			Play.Do("wait 2", "click continueButton", "wait 1");
+			Play.Do("wait 2", "click continueButton", "wait 3");
+		}
+
+		/// <summary>The outro's two lines: the news, then goodbye, which loads the game-over screen.</summary>
+		private static void SayGoodbye()
+		{
+			Play.Do("click Choice1", "click Choice1", "wait 3");
 		}
 
 		[Fact]
 		public void GameOverShowsTheResultsAndCompletesTheGame()
 		{
 			ContinueFinishedGame();
-			Play.Do("group GameOver", "wait 3");
+			SayGoodbye();
 			Assert.True(UIDirectory.Instance.Get("GameOver").IsOpen);
 			Assert.Equal("10", Text("federalistCount"));
 			Assert.Equal("3", Text("antifederalistCount"));
@@ -59,7 +66,7 @@ namespace Ratify.Tests
 		{
 			ContinueFinishedGame();
 			File.WriteAllText(Path.Combine(Play.Server, "settings.json"), Settings(false));
-			Play.Do("group GameOver", "wait 3");
+			SayGoodbye();
 			var disconnected = UIDirectory.Instance.Get("DisconnectedUpload").gameObject;
 			Assert.True(disconnected.activeSelf);
 

@@ -61,7 +61,8 @@ namespace UnityEngine
 
 	public static partial class Random
 	{
-		private static System.Random random = new System.Random();
+		// a fixed seed (Engine.Reset restores it), so that a typed game plays the same again
+		private static System.Random random = new System.Random(0);
 
 		public static void InitState(int seed)
 		{
