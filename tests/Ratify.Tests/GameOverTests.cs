@@ -57,7 +57,11 @@ namespace Ratify.Tests
 			Assert.Equal("5", Text("GovernmentAcquired"));
 			Assert.Equal("11/15", Text("persuasivenessField"));
 
-			Play.Do("click backButton", "click titlescreenButton", "wait 3");
+			// printing reports the print and closes the certificate
+			Play.Do("click printButton");
+			Assert.False(UIDirectory.Instance.Get("Certificate").IsOpen);
+
+			Play.Do("click titlescreenButton", "wait 3");
 			Assert.True(UIDirectory.Instance.Get("Titlescreen").IsOpen);
 		}
 
