@@ -19,7 +19,7 @@ namespace Ratify.Player
 	public static class Program
 	{
 		// Game time run after each command
-		public const float Stretch = 1f;
+		private const float Stretch = 1f;
 
 		public static int Main(string[] args)
 		{
@@ -99,8 +99,9 @@ namespace Ratify.Player
 						break;
 					case "slide":
 						var bar = Find(words[1]).GetComponent<Scrollbar>();
-						Report(bar != null && bar.interactable, "not a slider");
-						if (bar != null && bar.interactable)
+						bool slides = bar != null && bar.interactable;
+						Report(slides, "not a slider");
+						if (slides)
 						{
 							bar.value = float.Parse(words[2], CultureInfo.InvariantCulture);
 						}

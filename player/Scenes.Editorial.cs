@@ -123,6 +123,21 @@ namespace Ratify.Player
 			return article;
 		}
 
+		/// <summary>The token factory on its object, with its pool copying the token template (Token.Refresh finds the factory through
+		/// its pool); the template as the token prefab was: pickable, its mesh's colour by tier, its sheen at rest.</summary>
+		private static TokenFactory Factory(GameObject go, Token template)
+		{
+			var factory = go.AddComponent<TokenFactory>();
+			var pool = go.AddComponent<Pool>();
+			Kit.Set(factory, "pool", pool);
+			Kit.Set(factory, "tierMaterials", Enumerable.Range(1, 3).Select(i => Resources.Load<Material>("Materials/TokenTier" + i)).ToArray());
+			template.gameObject.layer = LayerMask.NameToLayer("Grabbable");
+			Kit.Get<MeshRenderer>(template, "mesh").gameObject.AddComponent<MaterialColor>();
+			AnimatorStates.SetDefault(Kit.States(Kit.Get<Animator>(template, "sheenEffect"), "Complete"), "Complete");
+			Kit.Set(pool, "template", template.gameObject);
+			return factory;
+		}
+
 		/// <summary>The token factory (a pool of token objects), the tray with its slots, and the hand, on a desk in front of the
 		/// camera, in the controller's fields tokenFactory, tray and hand. Returns the desk.</summary>
 		private static Transform EdTokens(MonoBehaviour controller)
@@ -132,18 +147,10 @@ namespace Ratify.Player
 			desk.position = camera.transform.position;
 			desk.rotation = camera.transform.rotation;
 
-			// The pool sits on the factory: Token.Refresh finds the factory through its pool
-			var factory = Kit.Obj("TokenFactory", desk).AddComponent<TokenFactory>();
-			var pool = factory.gameObject.AddComponent<Pool>();
-			Kit.Set(factory, "pool", pool);
-			Kit.Set(factory, "tierMaterials", Enumerable.Range(0, 3).Select(i => Resources.Load<Material>("Materials/TokenTier" + i)).ToArray());
+			var factory = Kit.Obj("TokenFactory", desk);
 			var token = Kit.Prefab<Token>("Token", factory.transform);
-			token.gameObject.layer = LayerMask.NameToLayer("Grabbable");
 			token.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.3f);
-			Kit.Get<MeshRenderer>(token, "mesh").gameObject.AddComponent<MaterialColor>();
-			var sheen = Kit.States(Kit.Get<Animator>(token, "sheenEffect"), "Complete");
-			AnimatorStates.SetDefault(sheen, "Complete");
-			Kit.Set(pool, "template", token.gameObject);
+			Factory(factory, token);
 
 			// The tray along the bottom: tokens 1.5 apart in its container (which holds the divider), a slot under each
 			var tray = Kit.Obj("TokenTray", desk).AddComponent<TokenTray>();
@@ -179,7 +186,7 @@ namespace Ratify.Player
 			Kit.Set(hand, "planeDir", desk.rotation * Vector3.back);
 			Kit.Set(hand, "planePos", desk.TransformPoint(new Vector3(0f, 0f, EdDesk)));
 
-			Kit.Set(controller, "tokenFactory", factory);
+			Kit.Set(controller, "tokenFactory", factory.GetComponent<TokenFactory>());
 			Kit.Set(controller, "tray", tray);
 			Kit.Set(controller, "hand", hand);
 			return desk;

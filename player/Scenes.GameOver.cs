@@ -1,11 +1,9 @@
 using System.Linq;
 using braneVan;
-using FenbeTra;
 using Ratify.Data;
 using Ratify.UI;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Ratify.Player
 {
@@ -28,12 +26,7 @@ namespace Ratify.Player
 				Incorrect = Kit.Make<TextMeshProUGUI>(category.name + "Incorrect", certificate),
 			}).ToArray());
 
-			// The popup's messages (editor texts), so that 'list' tells which part shows
-			var upload = Kit.Screen<DisconnectedUploadUI>("DisconnectedUpload", canvas);
-			upload.gameObject.AddComponent<UIRoot>();
-			Kit.Obj("notice", Kit.Get<GameObject>(upload, "content").transform).AddComponent<Text>().text = "The game can't be marked complete: the server cannot be reached.";
-			Kit.Obj("notice", Kit.Get<GameObject>(upload, "failedContent").transform).AddComponent<Text>().text = "Reconnecting failed.";
-			Kit.Obj("notice", Kit.Get<GameObject>(upload, "reconnecting").transform).AddComponent<Text>().text = "Reconnecting...";
+			Disconnected(Kit.Screen<DisconnectedUploadUI>("DisconnectedUpload", canvas), "The game can't be marked complete: the server cannot be reached.");
 		}
 	}
 }

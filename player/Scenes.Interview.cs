@@ -5,7 +5,6 @@ using Ratify.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
-using UnityEngine.StandIn;
 using UnityEngine.Timeline;
 using UnityEngine.UI;
 
@@ -29,27 +28,12 @@ namespace Ratify.Player
 			Kit.Set(controller, "location", Resources.Load<Data.State>("Data/States/Pennsylvania"));
 
 			// The token factory's pool copies a token built like the token prefab
-			var factory = Kit.Obj("TokenFactory").AddComponent<TokenFactory>();
-			var materials = new Material[3];
-			for (int i = 0; i < materials.Length; i++)
-			{
-				materials[i] = Resources.Load<Material>("Materials/TokenTier" + (i + 1));
-			}
-			Kit.Set(factory, "tierMaterials", materials);
+			var factory = Kit.Obj("TokenFactory");
 			var template = Kit.Obj("Token", factory, false);
-			template.layer = LayerMask.NameToLayer("Grabbable");
 			template.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
 			var token = template.AddComponent<Token>();
 			Kit.Set(token, "iconRenderers", new[] { Kit.Obj("Icon", template.transform).AddComponent<SpriteRenderer>() });
-			Kit.Fill(token);
-			Kit.Get<MeshRenderer>(token, "mesh").gameObject.AddComponent<MaterialColor>();
-			var sheen = Kit.States(Kit.Get<Animator>(token, "sheenEffect"), "Complete");
-			AnimatorStates.SetDefault(sheen, "Complete");
-			// Token.Refresh finds the factory on its pool's object
-			var pool = factory.gameObject.AddComponent<Pool>();
-			Kit.Set(pool, "template", template);
-			Kit.Set(factory, "pool", pool);
-			Kit.Set(controller, "tokenFactory", factory);
+			Kit.Set(controller, "tokenFactory", Factory(factory, Kit.Fill(token)));
 
 			// The tray along the bottom of the screen: tokens sit left to right from the sprite's left edge
 			var tray = Kit.Obj("TokenTray").AddComponent<TokenTray>();

@@ -394,8 +394,8 @@ namespace Ratify.Player
 			BuildReferenceScreens(canvas);
 		}
 
-		/// <summary>The chat log, the help reference and the glossary its links open (shared with other scenes that show them).</summary>
-		internal static void BuildReferenceScreens(Transform canvas)
+		/// <summary>The chat log, the help reference and the glossary its links open.</summary>
+		private static void BuildReferenceScreens(Transform canvas)
 		{
 			var chatLog = Kit.Screen<ChatLog>("ChatLog", canvas);
 			var entry = Template(Kit.Get<Pool>(chatLog, "characterPool"));

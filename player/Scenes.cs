@@ -81,10 +81,10 @@ namespace Ratify.Player
 			}
 			Kit.Set(game, "sceneGroups", sceneGroups.ToArray());
 
-			var web = Kit.Obj("WebManager");
-			Kit.Set(web.AddComponent<WebManager>(), "m_braneVan", web.AddComponent<braneVanConnector>());
-			Kit.Set(web.GetComponent<WebManager>(), "m_Brainpop", web.AddComponent<BrainpopConnector>());
-			Kit.Set(web.GetComponent<WebManager>(), "m_Analytics", web.AddComponent<Analytics>());
+			var web = Kit.Obj("WebManager").AddComponent<WebManager>();
+			Kit.Set(web, "m_braneVan", web.gameObject.AddComponent<braneVanConnector>());
+			Kit.Set(web, "m_Brainpop", web.gameObject.AddComponent<BrainpopConnector>());
+			Kit.Set(web, "m_Analytics", web.gameObject.AddComponent<Analytics>());
 			Kit.Obj("SaveManager").AddComponent<SaveManager>();
 
 			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
@@ -119,14 +119,17 @@ namespace Ratify.Player
 			Kit.Obj("Image", pawn).AddComponent<Image>();
 			Kit.Set(pool, "template", pawn.gameObject);
 
-			// The popups' messages (editor texts), so that 'list' tells which part shows
-			foreach (var popup in new Component[] { Kit.Screen<DisconnectedNewUI>("DisconnectedNew", canvas.transform), Kit.Screen<DisconnectedLoadUI>("DisconnectedLoad", canvas.transform) })
-			{
-				popup.gameObject.AddComponent<UIRoot>();
-				Kit.Obj("notice", Kit.Get<GameObject>(popup, "content").transform).AddComponent<Text>().text = "The server cannot be reached.";
-				Kit.Obj("notice", Kit.Get<GameObject>(popup, "failedContent").transform).AddComponent<Text>().text = "Reconnecting failed.";
-				Kit.Obj("notice", Kit.Get<GameObject>(popup, "reconnecting").transform).AddComponent<Text>().text = "Reconnecting...";
-			}
+			Disconnected(Kit.Screen<DisconnectedNewUI>("DisconnectedNew", canvas.transform), "The server cannot be reached.");
+			Disconnected(Kit.Screen<DisconnectedLoadUI>("DisconnectedLoad", canvas.transform), "The server cannot be reached.");
+		}
+
+		/// <summary>A popup for when the server can't be reached, with its messages (editor texts), so that 'list' tells which part shows.</summary>
+		private static void Disconnected(Component popup, string unreachable)
+		{
+			popup.gameObject.AddComponent<UIRoot>();
+			Kit.Obj("notice", Kit.Get<GameObject>(popup, "content").transform).AddComponent<Text>().text = unreachable;
+			Kit.Obj("notice", Kit.Get<GameObject>(popup, "failedContent").transform).AddComponent<Text>().text = "Reconnecting failed.";
+			Kit.Obj("notice", Kit.Get<GameObject>(popup, "reconnecting").transform).AddComponent<Text>().text = "Reconnecting...";
 		}
 	}
 }

@@ -49,7 +49,6 @@ namespace TMPro
 		{
 			List<TMP_LinkInfo> links = new List<TMP_LinkInfo>();
 			const string open = "<link=";
-			const string close = "</link>";
 			int at = text == null ? -1 : text.IndexOf(open, StringComparison.Ordinal);
 			while (at >= 0)
 			{
@@ -69,11 +68,9 @@ namespace TMPro
 				{
 					idEnd--;
 				}
-				int closeAt = text.IndexOf(close, end, StringComparison.Ordinal);
 				TMP_LinkInfo link = new TMP_LinkInfo();
 				link.linkIdFirstCharacterIndex = idStart;
 				link.linkIdLength = idEnd - idStart;
-				link.linkText = closeAt < 0 ? "" : text.Substring(end + 1, closeAt - end - 1);
 				links.Add(link);
 				at = text.IndexOf(open, end, StringComparison.Ordinal);
 			}
@@ -86,7 +83,5 @@ namespace TMPro
 		// index into the text of the link's ID, and the ID's length
 		public int linkIdFirstCharacterIndex;
 		public int linkIdLength;
-		// the linked words, tags included (for the host)
-		internal string linkText;
 	}
 }

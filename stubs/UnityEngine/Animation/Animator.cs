@@ -96,20 +96,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		// A stable hash (FNV-1a), the same for AnimatorStateInfo's hashes.
-		public static int StringToHash(string name)
-		{
-			unchecked
-			{
-				uint hash = 2166136261;
-				foreach (char c in name)
-				{
-					hash = (hash ^ c) * 16777619;
-				}
-				return (int)hash;
-			}
-		}
-
 		internal static string StateFor(string parameter)
 		{
 			string name = parameter;
@@ -253,13 +239,6 @@ namespace UnityEngine
 
 		public float normalizedTime { get; private set; }
 		public float length { get; private set; }
-		public int shortNameHash { get { return Animator.StringToHash(stateName); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-
-		public bool IsName(string name)
-		{
-			return name == stateName || name == "Base Layer." + stateName;
-		}
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject

@@ -7,11 +7,6 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerSnapshot : Object
 	{
-		[SerializeField]
-		private AudioMixer m_AudioMixer;
-
-		public AudioMixer audioMixer { get { return m_AudioMixer; } }
-
 		public void TransitionTo(float timeToReach)
 		{
 		}

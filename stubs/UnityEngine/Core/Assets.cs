@@ -21,38 +21,11 @@ namespace UnityEngine
 		[SerializeField]
 		private string m_Text = "";
 
-		public TextAsset()
-		{
-		}
-
-		public TextAsset(string text)
-		{
-			m_Text = text ?? "";
-		}
-
 		public string text { get { return m_Text; } }
-
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
 	}
 
 	public partial class Texture : Object
 	{
-		[SerializeField]
-		private int m_Width = 1;
-		[SerializeField]
-		private int m_Height = 1;
-
-		public int width
-		{
-			get { return m_Width; }
-			set { m_Width = value; }
-		}
-
-		public int height
-		{
-			get { return m_Height; }
-			set { m_Height = value; }
-		}
 	}
 
 	public partial class Texture2D : Texture
@@ -63,8 +36,6 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height)
 		{
-			this.width = width;
-			this.height = height;
 		}
 
 		public void SetPixels(Color[] colors)
@@ -85,16 +56,6 @@ namespace UnityEngine
 		[SerializeField]
 		private Color m_Color = Color.white;
 
-		public Material()
-		{
-		}
-
-		public Material(Material source)
-		{
-			name = source.name;
-			m_Color = source.m_Color;
-		}
-
 		public Color color
 		{
 			get { return m_Color; }
@@ -103,14 +64,6 @@ namespace UnityEngine
 	}
 
 	public partial class AudioClip : Object
-	{
-		[SerializeField]
-		private float m_Length = 1f;
-
-		public float length { get { return m_Length; } }
-	}
-
-	public partial class Mesh : Object
 	{
 	}
 

@@ -22,7 +22,7 @@ namespace UnityEngine.StandIn
 			public int GetHashCode(object obj) { return RuntimeHelpers.GetHashCode(obj); }
 		}
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, ClonePose? pose)
+		internal static Object Instantiate(Object original, Transform parent)
 		{
 			if (original == null)
 			{
@@ -50,12 +50,7 @@ namespace UnityEngine.StandIn
 				clone.name = source.name + "(Clone)";
 				if (parent != null)
 				{
-					clone.transform.SetParent(parent, worldPositionStays);
-				}
-				if (pose.HasValue)
-				{
-					clone.transform.position = pose.Value.position;
-					clone.transform.rotation = pose.Value.rotation;
+					clone.transform.SetParent(parent, false);
 				}
 				foreach (KeyValuePair<Component, Component> pair in pairs)
 				{
@@ -106,7 +101,7 @@ namespace UnityEngine.StandIn
 			return clone;
 		}
 
-		private static object Create(Type type)
+		internal static object Create(Type type)
 		{
 			try
 			{

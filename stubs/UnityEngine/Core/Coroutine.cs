@@ -6,11 +6,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public partial class YieldInstruction
-	{
-	}
-
-	public partial class WaitForSeconds : YieldInstruction
+	public partial class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -20,7 +16,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed partial class WaitForEndOfFrame : YieldInstruction
+	public sealed partial class WaitForEndOfFrame
 	{
 	}
 
@@ -40,43 +36,13 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed partial class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed partial class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	// Completes at the end of a later frame (Engine runs `finish` then).
-	public partial class AsyncOperation : YieldInstruction
+	public partial class AsyncOperation
 	{
 		[NonSerialized]
 		internal Action finish;
 
 		public bool isDone { get; internal set; }
-
-		public float progress { get { return isDone ? 1f : 0f; } }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed;
 
 		internal void Complete()
 		{
@@ -85,11 +51,6 @@ namespace UnityEngine
 				finish();
 			}
 			isDone = true;
-			Action<AsyncOperation> handler = completed;
-			if (handler != null)
-			{
-				handler(this);
-			}
 		}
 	}
 
@@ -98,10 +59,9 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 	}
 
-	public sealed partial class Coroutine : YieldInstruction
+	public sealed partial class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		private object waitFor;
 		private float resumeTime;
@@ -113,11 +73,8 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			root = routine;
 			stack.Push(routine);
 		}
-
-		internal bool waitsForEndOfFrame { get { return waitFor is WaitForEndOfFrame; } }
 
 		internal void Stop()
 		{

@@ -1,6 +1,5 @@
-// Stand-in of the Unity engine (UnityEngine): Debug, LogType, Application, RuntimePlatform and Screen.
+// Stand-in of the Unity engine (UnityEngine): Debug, LogType, Application and Screen.
 using System;
-using System.IO;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -19,23 +18,15 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return Engine.IsDevelopmentBuild; } }
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
 		public static void LogError(object message) { Write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, Format(format, args), null); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, Format(format, args), null); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, Format(format, args), null); }
 
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? "");
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
@@ -61,7 +52,6 @@ namespace UnityEngine
 					prefix = "[Warning] ";
 					break;
 				case LogType.Error:
-				case LogType.Assert:
 					prefix = "[Error] ";
 					break;
 				case LogType.Exception:
@@ -71,14 +61,6 @@ namespace UnityEngine
 			Console.Out.WriteLine(prefix + text + (string.IsNullOrEmpty(stackTrace) ? "" : Environment.NewLine + stackTrace));
 			Application.RaiseLog(text, stackTrace ?? "", type);
 		}
-	}
-
-	public enum RuntimePlatform
-	{
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		LinuxPlayer = 13,
-		WebGLPlayer = 17
 	}
 
 	public static partial class Application
@@ -91,23 +73,7 @@ namespace UnityEngine
 
 		public static bool isMobilePlatform { get { return false; } }
 
-		public static bool isEditor { get { return false; } }
-
-		public static bool isPlaying { get { return true; } }
-
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-
 		public static string version { get { return "1.0"; } }
-
-		public static string persistentDataPath
-		{
-			get
-			{
-				string path = Path.Combine(Directory.GetCurrentDirectory(), "PersistentData");
-				Directory.CreateDirectory(path);
-				return path;
-			}
-		}
 
 		// The host reads Engine.QuitRequested.
 		public static void Quit()
@@ -123,22 +89,11 @@ namespace UnityEngine
 				handler(condition, stackTrace, type);
 			}
 		}
-
 	}
 
 	public static partial class Screen
 	{
-		private static int screenWidth = 1280;
-		private static int screenHeight = 720;
-
-		public static int width { get { return screenWidth; } }
-		public static int height { get { return screenHeight; } }
-
-		// How the host changes the screen size.
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			screenWidth = width;
-			screenHeight = height;
-		}
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
 	}
 }

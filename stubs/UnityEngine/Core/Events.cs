@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
 	// Listeners are runtime only (Unity's persistent calls are editor data): Instantiate gives a copy fresh events.
 	public abstract partial class UnityEventBase
 	{
@@ -41,11 +39,6 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners()
 		{
 			listeners.Clear();
-		}
-
-		public int GetListenerCount()
-		{
-			return listeners.Count;
 		}
 	}
 
@@ -87,20 +80,6 @@ namespace UnityEngine.Events
 			foreach (Delegate d in Listeners())
 			{
 				((UnityAction<T0, T1>)d)(arg0, arg1);
-			}
-		}
-	}
-
-	public partial class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in Listeners())
-			{
-				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
 			}
 		}
 	}

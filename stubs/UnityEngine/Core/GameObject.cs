@@ -29,14 +29,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type type in components)
-			{
-				AddComponent(type);
-			}
-		}
-
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -141,13 +133,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> found = new List<Component>();
-			Collect(this, type, found, false, true);
-			return found.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -158,11 +143,6 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			Collect(this, typeof(T), found, includeInactive, false);
 			return found.Count > 0 ? found[0] : default(T);
-		}
-
-		public T[] GetComponentsInChildren<T>()
-		{
-			return GetComponentsInChildren<T>(false);
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -239,64 +219,6 @@ namespace UnityEngine
 			}
 			Transform parent = transform.parent;
 			return parent == null || parent.gameObject.InActiveAsset();
-		}
-
-		// Finds an active object by name, or by path from a root ("a/b").
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.AllGameObjects())
-			{
-				if (!go.activeInHierarchy)
-				{
-					continue;
-				}
-				if (name.IndexOf('/') < 0)
-				{
-					if (go.name == name)
-					{
-						return go;
-					}
-				}
-				else if (go.transform.parent == null)
-				{
-					string path = name.TrimStart('/');
-					int slash = path.IndexOf('/');
-					if (go.name == path.Substring(0, slash))
-					{
-						Transform t = go.transform.Find(path.Substring(slash + 1));
-						if (t != null && t.gameObject.activeInHierarchy)
-						{
-							return t.gameObject;
-						}
-					}
-				}
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllGameObjects())
-			{
-				if (go.activeInHierarchy && go.CompareTag(tag))
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject go in Engine.AllGameObjects())
-			{
-				if (go.activeInHierarchy && go.CompareTag(tag))
-				{
-					found.Add(go);
-				}
-			}
-			return found.ToArray();
 		}
 	}
 }

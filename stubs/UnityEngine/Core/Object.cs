@@ -30,11 +30,6 @@ namespace UnityEngine
 			objectName = value ?? "";
 		}
 
-		public int GetInstanceID()
-		{
-			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-		}
-
 		public override bool Equals(object other)
 		{
 			return ReferenceEquals(this, other);
@@ -77,44 +72,14 @@ namespace UnityEngine
 			return !IsNull(exists);
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Instantiate(original, null, false, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, false, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Instantiate(original, null, false, new ClonePose(position, rotation));
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, null, false, null);
+			return (T)Cloner.Instantiate(original, null);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, parent, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, worldPositionStays, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, null, false, new ClonePose(position, rotation));
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, false, new ClonePose(position, rotation));
+			return (T)Cloner.Instantiate(original, parent);
 		}
 
 		// Deferred to the end of the frame, like Unity.
@@ -151,32 +116,6 @@ namespace UnityEngine
 				found.Add((T)o);
 			}
 			return found.ToArray();
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (Object o in Engine.FindObjects(type))
-			{
-				return o;
-			}
-			return null;
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(Engine.FindObjects(type)).ToArray();
-		}
-	}
-
-	internal struct ClonePose
-	{
-		public Vector3 position;
-		public Quaternion rotation;
-
-		public ClonePose(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
 		}
 	}
 }

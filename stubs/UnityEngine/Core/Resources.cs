@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Reflection;
 using System.Text.Json;
 using UnityEngine.StandIn;
@@ -19,11 +18,6 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object
 		{
 			return (T)Load(path, typeof(T));
-		}
-
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
 		}
 
 		public static Object Load(string path, Type systemTypeInstance)
@@ -43,16 +37,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Placeholder(path, systemTypeInstance);
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return LoadAsync(path, typeof(Object));
-		}
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object
-		{
-			return LoadAsync(path, typeof(T));
 		}
 
 		// Loads at once; the request is done at the end of the frame.
@@ -93,14 +77,6 @@ namespace UnityEngine
 				{
 					return ReadObject(document.RootElement, typeof(Object), AssetName(path), path);
 				}
-			}
-			string textFile = Path.Combine(Engine.ResourcesRoot, path + ".txt");
-			if (File.Exists(textFile))
-			{
-				asset = new TextAsset(File.ReadAllText(textFile));
-				asset.name = AssetName(path);
-				cache[path] = asset;
-				return asset;
 			}
 			return null;
 		}
@@ -181,7 +157,7 @@ namespace UnityEngine
 				Populate(component, json);
 				return component;
 			}
-			Object asset = (Object)Create(type);
+			Object asset = (Object)Cloner.Create(type);
 			asset.name = name;
 			if (path != null)
 			{
@@ -200,18 +176,6 @@ namespace UnityEngine
 		private static void ReadGameObject(GameObject go, JsonElement json)
 		{
 			JsonElement value;
-			if (json.TryGetProperty("active", out value))
-			{
-				go.activeSelfFlag = value.GetBoolean();
-			}
-			if (json.TryGetProperty("tag", out value))
-			{
-				go.tag = value.GetString();
-			}
-			if (json.TryGetProperty("layer", out value))
-			{
-				go.layer = value.GetInt32();
-			}
 			if (json.TryGetProperty("components", out value))
 			{
 				HashSet<Component> read = new HashSet<Component>();
@@ -323,25 +287,9 @@ namespace UnityEngine
 			{
 				type = FindType(typeName.GetString());
 			}
-			object value = Create(type);
+			object value = Cloner.Create(type);
 			Populate(value, json);
 			return value;
-		}
-
-		private static object Create(Type type)
-		{
-			if (type.IsValueType)
-			{
-				return Activator.CreateInstance(type);
-			}
-			try
-			{
-				return Activator.CreateInstance(type, true);
-			}
-			catch (MissingMethodException)
-			{
-				return RuntimeHelpers.GetUninitializedObject(type);
-			}
 		}
 	}
 }

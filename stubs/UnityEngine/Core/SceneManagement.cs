@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
 		public string name;
 		public string path;
 		public bool isLoaded;
-		public int handle;
 	}
 
 	public partial struct Scene
@@ -34,13 +33,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return data == null ? null : data.name; } }
 		public string path { get { return data == null ? "" : data.path; } }
 		public bool isLoaded { get { return data != null && data.isLoaded; } }
-		public int handle { get { return data == null ? 0 : data.handle; } }
-		public int buildIndex { get { return -1; } }
-
-		public bool IsValid()
-		{
-			return data != null;
-		}
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -58,36 +50,12 @@ namespace UnityEngine.SceneManagement
 		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
 		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
 		public override bool Equals(object other) { return other is Scene && ((Scene)other).data == data; }
-		public override int GetHashCode() { return handle; }
-		public override string ToString() { return name; }
+		public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
 	}
 
 	public static partial class SceneManager
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-
-		public static int sceneCount { get { return Engine.LoadedScenes().Count; } }
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(Engine.LoadedScenes()[index]);
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(Engine.ActiveScene);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded)
-			{
-				return false;
-			}
-			Engine.ActiveScene = scene.Data;
-			return true;
-		}
 
 		// By name or by path ("Assets/Scenes/Map.unity" matches "Map" too).
 		public static Scene GetSceneByName(string name)
@@ -100,11 +68,6 @@ namespace UnityEngine.SceneManagement
 			return new Scene(Engine.FindScene(scenePath));
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			return Engine.LoadSceneAsync(sceneName, mode);
@@ -115,26 +78,12 @@ namespace UnityEngine.SceneManagement
 			return Engine.UnloadSceneAsync(Engine.FindScene(sceneName));
 		}
 
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			return Engine.UnloadSceneAsync(scene.Data);
-		}
-
 		internal static void RaiseLoaded(SceneData scene, LoadSceneMode mode)
 		{
 			UnityAction<Scene, LoadSceneMode> handler = sceneLoaded;
 			if (handler != null)
 			{
 				handler(new Scene(scene), mode);
-			}
-		}
-
-		internal static void RaiseUnloaded(SceneData scene)
-		{
-			UnityAction<Scene> handler = sceneUnloaded;
-			if (handler != null)
-			{
-				handler(new Scene(scene));
 			}
 		}
 	}

@@ -8,10 +8,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float fixedDeltaTime { get { return StandIn.Engine.FrameTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; internal set; }
 
 		public static float timeScale
@@ -26,7 +22,6 @@ namespace UnityEngine
 			deltaTime = 0f;
 			unscaledDeltaTime = 0f;
 			time = 0f;
-			unscaledTime = 0f;
 			frameCount = 0;
 		}
 	}

@@ -49,26 +49,11 @@ namespace UnityEngine
 			set { m_LocalRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale); }
 		}
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 point)
 		{
@@ -81,16 +66,6 @@ namespace UnityEngine
 			Vector3 local = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
 			Vector3 p = Quaternion.Inverse(m_LocalRotation) * (local - m_LocalPosition);
 			return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		private static float Divide(float a, float b)
@@ -166,28 +141,6 @@ namespace UnityEngine
 			{
 				Engine.RefreshTree(gameObject);
 			}
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			Transform t = this;
-			while (t != null)
-			{
-				if (t == parent)
-				{
-					return true;
-				}
-				t = t.parentTransform;
-			}
-			return false;
 		}
 
 		public int GetSiblingIndex()
@@ -271,24 +224,6 @@ namespace UnityEngine
 		{
 			get { return m_SizeDelta; }
 			set { m_SizeDelta = value; }
-		}
-
-		public Vector2 anchoredPosition
-		{
-			get { return m_AnchoredPosition; }
-			set { m_AnchoredPosition = value; }
-		}
-
-		public Vector2 anchorMin
-		{
-			get { return m_AnchorMin; }
-			set { m_AnchorMin = value; }
-		}
-
-		public Vector2 anchorMax
-		{
-			get { return m_AnchorMax; }
-			set { m_AnchorMax = value; }
 		}
 
 		public Vector2 pivot

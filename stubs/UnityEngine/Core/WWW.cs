@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public partial class WWW : CustomYieldInstruction, IDisposable
+	public partial class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		private readonly Task task;
@@ -15,7 +15,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			task = Task.Run(async () =>
 			{
 				try
@@ -36,21 +35,11 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get; private set; }
-
 		public bool isDone { get { return task.IsCompleted; } }
 
 		// null while running and on success
 		public string error { get { return isDone ? failure : null; } }
 
-		public byte[] bytes { get { return isDone ? data : new byte[0]; } }
-
-		public string text { get { return isDone ? Encoding.UTF8.GetString(data) : ""; } }
-
 		public override bool keepWaiting { get { return !isDone; } }
-
-		public void Dispose()
-		{
-		}
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.StandIn
 
 		private static readonly bool[] mouseHeld = new bool[3];
 		private static readonly bool[] mousePress = new bool[3];
-		private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> keysPress = new HashSet<KeyCode>();
 		private static readonly List<HostTouch> touches = new List<HostTouch>();
 		private static bool mouseSet;
@@ -52,17 +51,6 @@ namespace UnityEngine.StandIn
 			HostUI.Hover(null);
 		}
 
-		/// <summary>Holds a key from the next frame on.</summary>
-		public static void HoldKey(KeyCode key)
-		{
-			keysHeld.Add(key);
-		}
-
-		public static void ReleaseKey(KeyCode key)
-		{
-			keysHeld.Remove(key);
-		}
-
 		/// <summary>Presses a key for one frame.</summary>
 		public static void PressKey(KeyCode key)
 		{
@@ -95,15 +83,6 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		/// <summary>Lifts every finger (as EndTouch).</summary>
-		public static void ClearTouches()
-		{
-			foreach (HostTouch touch in touches)
-			{
-				touch.ending = true;
-			}
-		}
-
 		// start of each frame: what the scripts read during it
 		internal static void Step()
 		{
@@ -124,7 +103,7 @@ namespace UnityEngine.StandIn
 				Input.mouseDown[b] = now && !was;
 			}
 
-			HashSet<KeyCode> keysNow = new HashSet<KeyCode>(keysHeld);
+			HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
 			foreach (KeyCode key in new List<KeyCode>(keysPress))
 			{
 				if (!Input.keysHeld.Contains(key))
@@ -176,7 +155,6 @@ namespace UnityEngine.StandIn
 				mouseHeld[b] = mousePress[b] = false;
 				Input.mouseHeld[b] = Input.mouseDown[b] = false;
 			}
-			keysHeld.Clear();
 			keysPress.Clear();
 			touches.Clear();
 			mouseSet = false;

@@ -19,17 +19,11 @@ namespace Ratify.UI
 		public struct MessageData
 		{
 			public string Text;
-			// The game passes -1 (none) for both
-			public int PoseIndex;
-			public int HighlightIndex;
-			public Attitude Attitude;
 
+			// The widget shows only the text (the game passes -1, none, for the pose and the highlight)
 			public MessageData(string text, int poseIndex, int highlightIndex, Attitude attitude)
 			{
 				Text = text;
-				PoseIndex = poseIndex;
-				HighlightIndex = highlightIndex;
-				Attitude = attitude;
 			}
 		}
 

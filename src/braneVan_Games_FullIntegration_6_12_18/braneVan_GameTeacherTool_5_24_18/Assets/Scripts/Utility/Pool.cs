@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace FenbeTra
@@ -63,14 +64,7 @@ namespace FenbeTra
 
 		public void DestroyAll()
 		{
-			foreach (GameObject instance in inUse)
-			{
-				if (instance != null)
-				{
-					Destroy(instance);
-				}
-			}
-			foreach (GameObject instance in recycled)
+			foreach (GameObject instance in inUse.Concat(recycled))
 			{
 				if (instance != null)
 				{
