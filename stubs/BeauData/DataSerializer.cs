@@ -88,21 +88,6 @@ namespace BeauData
 			ValueArray(inKey, ref ioValues, (x) => JSON.CreateValue(x), (n) => checked((int)n.AsLong()));
 		}
 
-		public void Array(string inKey, ref List<float> ioValues)
-		{
-			ValueArray(inKey, ref ioValues, (x) => JSON.CreateDouble(x), (n) => (float)n.AsDouble());
-		}
-
-		public void Array(string inKey, ref List<bool> ioValues)
-		{
-			ValueArray(inKey, ref ioValues, (x) => JSON.CreateBool(x), (n) => n.AsBool());
-		}
-
-		public void Array(string inKey, ref List<string> ioValues)
-		{
-			ValueArray(inKey, ref ioValues, (x) => JSON.CreateValue(x), (n) => n.AsText());
-		}
-
 		private void ValueArray<T>(string inKey, ref List<T> ioValues, Func<T, JSON> inWrite, Func<JSON, T> inRead)
 		{
 			if (!m_Reading)

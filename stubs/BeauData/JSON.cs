@@ -110,8 +110,6 @@ namespace BeauData
 
 		internal bool IsNull { get { return m_Kind == Kind.Null; } }
 
-		internal int Count { get { return m_Kind == Kind.Array ? m_Array.Count : 0; } }
-
 		internal void Set(string inKey, JSON inValue)
 		{
 			if (!m_Fields.ContainsKey(inKey))

@@ -48,9 +48,7 @@ namespace Cinemachine
 		}
 	}
 
-	// The binding of a CinemachineTrack: a CinemachineShot clip makes its camera the live one while it plays.
 	public class CinemachineBrain : MonoBehaviour
 	{
-		public ICinemachineCamera ActiveVirtualCamera { get; internal set; }
 	}
 }

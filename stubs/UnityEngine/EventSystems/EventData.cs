@@ -3,17 +3,10 @@ namespace UnityEngine.EventSystems
 {
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem)
-		{
-		}
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-		{
-		}
-
 		// the camera of the canvas the pointer is over (null for a screen-space overlay canvas)
 		public Camera enterEventCamera { get; internal set; }
 	}

@@ -5,7 +5,7 @@ namespace UnityEngine.EventSystems
 {
 	public class EventSystem : MonoBehaviour
 	{
-		public static EventSystem current { get; set; }
+		public static EventSystem current { get; private set; }
 
 		private void OnEnable()
 		{

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine.EventSystems): EventTrigger, which forwards pointer events to its entries' callbacks.
+// Stand-in of the Unity engine (UnityEngine.EventSystems): EventTrigger, which forwards pointer-down events to its entries' callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -7,18 +7,10 @@ namespace UnityEngine.EventSystems
 {
 	public enum EventTriggerType
 	{
-		PointerEnter = 0,
-		PointerExit = 1,
-		PointerDown = 2,
-		PointerUp = 3,
-		PointerClick = 4,
-		Drag = 5,
-		Drop = 6,
-		BeginDrag = 13,
-		EndDrag = 14
+		PointerDown = 2
 	}
 
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler
 	{
 		[Serializable]
 		public class TriggerEvent : UnityEvent<BaseEventData>
@@ -28,7 +20,7 @@ namespace UnityEngine.EventSystems
 		[Serializable]
 		public class Entry
 		{
-			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public EventTriggerType eventID = EventTriggerType.PointerDown;
 			public TriggerEvent callback = new TriggerEvent();
 		}
 
@@ -38,28 +30,14 @@ namespace UnityEngine.EventSystems
 		public List<Entry> triggers
 		{
 			get { return m_Delegates; }
-			set { m_Delegates = value; }
 		}
 
-		private void Execute(EventTriggerType id, BaseEventData eventData)
+		public void OnPointerDown(PointerEventData eventData)
 		{
 			foreach (Entry entry in m_Delegates.ToArray())
 			{
-				if (entry.eventID == id && entry.callback != null)
-				{
-					entry.callback.Invoke(eventData);
-				}
+				entry.callback.Invoke(eventData);
 			}
 		}
-
-		public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-		public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-		public void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-		public void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-		public void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-		public void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-		public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-		public void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-		public void OnDrop(PointerEventData eventData) { Execute(EventTriggerType.Drop, eventData); }
 	}
 }

@@ -6,15 +6,14 @@ namespace UnityEngine.EventSystems
 {
 	internal static class UIEvents
 	{
-		// Calls the handler on every active and enabled component of `go` that implements T; true if there was one.
-		internal static bool Execute<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class, IEventSystemHandler
+		// Calls the handler on every active and enabled component of `go` that implements T.
+		internal static void Execute<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class, IEventSystemHandler
 		{
-			if (go == null || !go.activeInHierarchy)
+			if (go == null)
 			{
-				return false;
+				return;
 			}
-			List<T> handlers = Handlers<T>(go);
-			foreach (T handler in handlers)
+			foreach (T handler in Handlers<T>(go))
 			{
 				try
 				{
@@ -25,7 +24,6 @@ namespace UnityEngine.EventSystems
 					Debug.LogException(e);
 				}
 			}
-			return handlers.Count > 0;
 		}
 
 		// The first object from `go` up its parents that has a handler of T.

@@ -16,7 +16,7 @@ namespace UnityEngine
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public Font font { get; set; }
 		public TextAnchor alignment { get; set; }
-		public RectOffset padding { get; set; } = new RectOffset();
+		public RectOffset padding { get; set; }
 	}
 
 	public class GUIStyleState
@@ -27,35 +27,14 @@ namespace UnityEngine
 
 	public class RectOffset
 	{
-		public int left { get; set; }
-		public int right { get; set; }
-		public int top { get; set; }
-		public int bottom { get; set; }
-
-		public RectOffset()
-		{
-		}
-
 		public RectOffset(int left, int right, int top, int bottom)
 		{
-			this.left = left;
-			this.right = right;
-			this.top = top;
-			this.bottom = bottom;
 		}
 	}
 
 	public enum TextAnchor
 	{
-		UpperLeft,
-		UpperCenter,
-		UpperRight,
-		MiddleLeft,
-		MiddleCenter,
-		MiddleRight,
-		LowerLeft,
-		LowerCenter,
-		LowerRight
+		MiddleLeft = 3
 	}
 
 	[System.Serializable]

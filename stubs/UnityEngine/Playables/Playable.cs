@@ -20,10 +20,10 @@ namespace UnityEngine.Playables
 	internal class PlayableNode
 	{
 		internal readonly GraphData graph;
-		internal readonly IPlayableBehaviour behaviour;
+		internal readonly PlayableBehaviour behaviour;
 		internal double speed = 1;
 
-		internal PlayableNode(GraphData graph, IPlayableBehaviour behaviour)
+		internal PlayableNode(GraphData graph, PlayableBehaviour behaviour)
 		{
 			this.graph = graph;
 			this.behaviour = behaviour;
@@ -48,11 +48,6 @@ namespace UnityEngine.Playables
 		{
 			return new Playable(data != null ? data.root : null);
 		}
-
-		public IExposedPropertyTable GetResolver()
-		{
-			return data != null ? data.director : null;
-		}
 	}
 
 	public struct Playable
@@ -66,7 +61,7 @@ namespace UnityEngine.Playables
 
 		public static Playable Null { get { return new Playable(null); } }
 
-		public static Playable Create(PlayableGraph graph, int inputCount = 0)
+		internal static Playable Create(PlayableGraph graph)
 		{
 			return new Playable(new PlayableNode(graph.data, null));
 		}
@@ -81,27 +76,22 @@ namespace UnityEngine.Playables
 				playable.node.speed = value;
 			}
 		}
-
-		public static PlayableGraph GetGraph(this Playable playable)
-		{
-			return new PlayableGraph(playable.node != null ? playable.node.graph : null);
-		}
 	}
 
-	public struct ScriptPlayable<T> where T : class, IPlayableBehaviour, new()
+	public struct ScriptPlayable<T> where T : PlayableBehaviour, new()
 	{
 		private static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		internal PlayableNode node;
 
 		// The template is copied, as Unity does, so each playable has its own behaviour.
-		public static ScriptPlayable<T> Create(PlayableGraph graph, T template, int inputCount = 0)
+		public static ScriptPlayable<T> Create(PlayableGraph graph, T template)
 		{
 			T behaviour = template != null ? (T)memberwiseClone.Invoke(template, null) : new T();
 			return new ScriptPlayable<T> { node = new PlayableNode(graph.data, behaviour) };
 		}
 
-		public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
+		public static ScriptPlayable<T> Create(PlayableGraph graph)
 		{
 			return new ScriptPlayable<T> { node = new PlayableNode(graph.data, new T()) };
 		}

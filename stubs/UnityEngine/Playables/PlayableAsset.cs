@@ -1,17 +1,15 @@
-// Stand-in of the Unity engine (UnityEngine.Playables): IPlayableAsset, PlayableAsset and PlayableBinding.
+// Stand-in of the Unity engine (UnityEngine.Playables): PlayableAsset and PlayableBinding.
 using System.Collections.Generic;
 
 namespace UnityEngine.Playables
 {
-	public interface IPlayableAsset
+	public abstract class PlayableAsset : ScriptableObject
 	{
-		double duration { get; }
-		Playable CreatePlayable(PlayableGraph graph, GameObject owner);
-	}
-
-	public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
-	{
-		public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+		// What a clip of this asset plays (none unless a subclass makes one).
+		public virtual Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+		{
+			return Playable.Null;
+		}
 
 		public virtual double duration { get { return 0; } }
 

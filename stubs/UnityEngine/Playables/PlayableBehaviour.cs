@@ -1,19 +1,8 @@
-// Stand-in of the Unity engine (UnityEngine.Playables): IPlayableBehaviour, PlayableBehaviour and FrameData, called by PlayableDirector.
+// Stand-in of the Unity engine (UnityEngine.Playables): PlayableBehaviour and FrameData, called by PlayableDirector.
 namespace UnityEngine.Playables
 {
-	public interface IPlayableBehaviour
+	public abstract class PlayableBehaviour
 	{
-		void OnBehaviourPlay(Playable playable, FrameData info);
-		void OnBehaviourPause(Playable playable, FrameData info);
-		void ProcessFrame(Playable playable, FrameData info, object playerData);
-	}
-
-	public abstract class PlayableBehaviour : IPlayableBehaviour
-	{
-		public virtual void OnBehaviourPlay(Playable playable, FrameData info)
-		{
-		}
-
 		public virtual void OnBehaviourPause(Playable playable, FrameData info)
 		{
 		}
@@ -25,7 +14,5 @@ namespace UnityEngine.Playables
 
 	public struct FrameData
 	{
-		public float deltaTime { get; internal set; }
-		public float weight { get; internal set; }
 	}
 }

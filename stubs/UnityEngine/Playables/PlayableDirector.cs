@@ -3,10 +3,10 @@
 //   CreateTrackMixer(graph, gameObject, clipCount). Then each frame (Update) time grows by Time.deltaTime times the speed
 //   of playableGraph.GetRootPlayable(0); the first frame after Play or after setting `time` evaluates without advancing.
 // - A clip is active while start <= time < end (clips ending at the timeline's end stay active there). When a clip becomes
-//   active its asset's CreatePlayable(graph, gameObject) runs (once per graph) and its behaviour gets OnBehaviourPlay;
-//   every frame it is active, ProcessFrame with the track's binding as playerData; OnBehaviourPause when it stops being
-//   active, when the director stops or the graph is rebuilt. A clip passed over within one frame gets all three calls.
-//   Track mixers get OnBehaviourPlay when playing starts, ProcessFrame every frame, OnBehaviourPause when it ends.
+//   active its asset's CreatePlayable(graph, gameObject) runs (once per graph); every frame it is active, its behaviour
+//   gets ProcessFrame with the track's binding as playerData; OnBehaviourPause when it stops being active, when the
+//   director stops or the graph is rebuilt. A clip passed over within one frame gets both calls. Track mixers get
+//   ProcessFrame every frame.
 // - At the end (time >= duration): time stays at duration; with DirectorWrapMode.None (the stand-in's default) the
 //   director stops: behaviours are paused, the graph is dropped, state becomes Paused and `stopped` is raised. With Hold it
 //   keeps playing at the end.
@@ -18,31 +18,18 @@ using UnityEngine.Timeline;
 
 namespace UnityEngine.Playables
 {
-	public enum PlayState
-	{
-		Paused = 0,
-		Playing = 1
-	}
-
 	public enum DirectorWrapMode
 	{
 		Hold = 0,
 		None = 2
 	}
 
-	public class PlayableDirector : Behaviour, IExposedPropertyTable
+	public class PlayableDirector : Behaviour
 	{
 		[Serializable]
 		private class Binding
 		{
 			public Object key;
-			public Object value;
-		}
-
-		[Serializable]
-		private class Reference
-		{
-			public PropertyName id;
 			public Object value;
 		}
 
@@ -54,13 +41,11 @@ namespace UnityEngine.Playables
 		private DirectorWrapMode m_WrapMode = DirectorWrapMode.None;
 		[SerializeField]
 		private List<Binding> m_SceneBindings = new List<Binding>();
-		[SerializeField]
-		private List<Reference> m_ExposedReferences = new List<Reference>();
 
 		[NonSerialized]
 		private double currentTime;
 		[NonSerialized]
-		private PlayState playState = PlayState.Paused;
+		private bool playing;
 		[NonSerialized]
 		private GraphData graphData;
 		[NonSerialized]
@@ -92,8 +77,6 @@ namespace UnityEngine.Playables
 			set { m_WrapMode = value; }
 		}
 
-		public PlayState state { get { return playState; } }
-
 		public double duration { get { return m_PlayableAsset != null ? m_PlayableAsset.duration : 0; } }
 
 		public PlayableGraph playableGraph { get { return new PlayableGraph(graphData); } }
@@ -110,7 +93,7 @@ namespace UnityEngine.Playables
 
 		public void Play()
 		{
-			if (m_PlayableAsset == null || playState == PlayState.Playing)
+			if (m_PlayableAsset == null || playing)
 			{
 				return;
 			}
@@ -122,17 +105,8 @@ namespace UnityEngine.Playables
 			{
 				BuildGraph();
 			}
-			playState = PlayState.Playing;
+			playing = true;
 			holdFrame = true;
-			GraphData graph = graphData;
-			foreach (KeyValuePair<TrackAsset, Playable> mixer in mixers.ToArray())
-			{
-				IPlayableBehaviour behaviour = BehaviourOf(mixer.Value);
-				if (behaviour != null && graphData == graph)
-				{
-					behaviour.OnBehaviourPlay(mixer.Value, Frame());
-				}
-			}
 		}
 
 		public void Stop()
@@ -141,7 +115,7 @@ namespace UnityEngine.Playables
 			{
 				return;
 			}
-			bool wasPlaying = playState == PlayState.Playing;
+			bool wasPlaying = playing;
 			currentTime = 0;
 			DropGraph();
 			if (wasPlaying && stopped != null)
@@ -152,7 +126,7 @@ namespace UnityEngine.Playables
 
 		public void RebuildGraph()
 		{
-			bool wasPlaying = playState == PlayState.Playing;
+			bool wasPlaying = playing;
 			if (graphData != null)
 			{
 				DropGraph();
@@ -177,7 +151,7 @@ namespace UnityEngine.Playables
 			m_SceneBindings.Add(new Binding { key = key, value = value });
 		}
 
-		public Object GetGenericBinding(Object key)
+		private Object GetGenericBinding(Object key)
 		{
 			foreach (Binding binding in m_SceneBindings)
 			{
@@ -189,31 +163,9 @@ namespace UnityEngine.Playables
 			return null;
 		}
 
+		// No clip of the stand-in resolves exposed references (see ExposedReference).
 		public void SetReferenceValue(PropertyName id, Object value)
 		{
-			foreach (Reference reference in m_ExposedReferences)
-			{
-				if (reference.id == id)
-				{
-					reference.value = value;
-					return;
-				}
-			}
-			m_ExposedReferences.Add(new Reference { id = id, value = value });
-		}
-
-		public Object GetReferenceValue(PropertyName id, out bool idValid)
-		{
-			foreach (Reference reference in m_ExposedReferences)
-			{
-				if (reference.id == id)
-				{
-					idValid = true;
-					return reference.value;
-				}
-			}
-			idValid = false;
-			return null;
 		}
 
 		private void OnEnable()
@@ -231,7 +183,7 @@ namespace UnityEngine.Playables
 
 		private void Update()
 		{
-			if (playState != PlayState.Playing)
+			if (!playing)
 			{
 				return;
 			}
@@ -253,7 +205,7 @@ namespace UnityEngine.Playables
 			currentTime = end;
 			GraphData graph = graphData;
 			Evaluate(from, end);
-			if (m_WrapMode == DirectorWrapMode.None && graphData == graph && playState == PlayState.Playing)
+			if (m_WrapMode == DirectorWrapMode.None && graphData == graph && playing)
 			{
 				DropGraph();
 				if (stopped != null)
@@ -293,33 +245,15 @@ namespace UnityEngine.Playables
 			GraphData graph = graphData;
 			TimelineClip[] clips = playingClips.ToArray();
 			Dictionary<TimelineClip, Playable> playables = new Dictionary<TimelineClip, Playable>(clipPlayables);
-			KeyValuePair<TrackAsset, Playable>[] oldMixers = mixers.ToArray();
-			bool wasPlaying = playState == PlayState.Playing;
 			graphData = null;
-			playState = PlayState.Paused;
+			playing = false;
 			clipPlayables.Clear();
 			playingClips.Clear();
 			mixers.Clear();
 			graph.valid = false;
 			foreach (TimelineClip clip in clips)
 			{
-				Playable playable = playables[clip];
-				IPlayableBehaviour behaviour = BehaviourOf(playable);
-				if (behaviour != null)
-				{
-					behaviour.OnBehaviourPause(playable, Frame());
-				}
-			}
-			if (wasPlaying)
-			{
-				foreach (KeyValuePair<TrackAsset, Playable> mixer in oldMixers)
-				{
-					IPlayableBehaviour behaviour = BehaviourOf(mixer.Value);
-					if (behaviour != null)
-					{
-						behaviour.OnBehaviourPause(mixer.Value, Frame());
-					}
-				}
+				Pause(playables[clip]);
 			}
 		}
 
@@ -332,7 +266,7 @@ namespace UnityEngine.Playables
 				if (!IsActive(clip, to, end))
 				{
 					playingClips.Remove(clip);
-					Pause(clip);
+					Pause(clipPlayables[clip]);
 					if (graphData != graph)
 					{
 						return;
@@ -363,7 +297,7 @@ namespace UnityEngine.Playables
 						Process(clipPlayables[clip], track);
 						if (passed && graphData == graph)
 						{
-							Pause(clip);
+							Pause(clipPlayables[clip]);
 						}
 						if (graphData != graph)
 						{
@@ -381,53 +315,40 @@ namespace UnityEngine.Playables
 
 		private void PlayClip(TimelineClip clip)
 		{
-			Playable playable;
-			if (!clipPlayables.TryGetValue(clip, out playable))
+			if (!clipPlayables.ContainsKey(clip))
 			{
-				IPlayableAsset asset = clip.asset as IPlayableAsset;
-				playable = asset != null ? asset.CreatePlayable(new PlayableGraph(graphData), gameObject) : Playable.Null;
-				clipPlayables[clip] = playable;
-			}
-			IPlayableBehaviour behaviour = BehaviourOf(playable);
-			if (behaviour != null)
-			{
-				behaviour.OnBehaviourPlay(playable, Frame());
+				PlayableAsset asset = clip.asset as PlayableAsset;
+				clipPlayables[clip] = asset != null ? asset.CreatePlayable(new PlayableGraph(graphData), gameObject) : Playable.Null;
 			}
 		}
 
-		private void Pause(TimelineClip clip)
+		private static void Pause(Playable playable)
 		{
-			Playable playable = clipPlayables[clip];
-			IPlayableBehaviour behaviour = BehaviourOf(playable);
+			PlayableBehaviour behaviour = BehaviourOf(playable);
 			if (behaviour != null)
 			{
-				behaviour.OnBehaviourPause(playable, Frame());
+				behaviour.OnBehaviourPause(playable, new FrameData());
 			}
 		}
 
 		private void Process(Playable playable, TrackAsset track)
 		{
-			IPlayableBehaviour behaviour = BehaviourOf(playable);
+			PlayableBehaviour behaviour = BehaviourOf(playable);
 			if (behaviour != null)
 			{
-				behaviour.ProcessFrame(playable, Frame(), GetGenericBinding(track));
+				behaviour.ProcessFrame(playable, new FrameData(), GetGenericBinding(track));
 			}
 		}
 
 		private IEnumerable<TrackAsset> OutputTracks()
 		{
 			TimelineAsset timeline = m_PlayableAsset as TimelineAsset;
-			return timeline != null ? timeline.GetOutputTracks() : new TrackAsset[0];
+			return timeline != null ? timeline.GetRootTracks() : new TrackAsset[0];
 		}
 
-		private static IPlayableBehaviour BehaviourOf(Playable playable)
+		private static PlayableBehaviour BehaviourOf(Playable playable)
 		{
 			return playable.node != null ? playable.node.behaviour : null;
-		}
-
-		private static FrameData Frame()
-		{
-			return new FrameData { deltaTime = Time.deltaTime, weight = 1f };
 		}
 	}
 }

@@ -8,20 +8,12 @@ namespace UnityEngine
 		[SerializeField]
 		private MinMaxGradient m_TrailColor = new MinMaxGradient();
 
-		public bool isPlaying { get; private set; }
-
 		public MainModule main { get { return new MainModule(this); } }
 
 		public TrailModule trails { get { return new TrailModule(this); } }
 
 		public void Play()
 		{
-			isPlaying = true;
-		}
-
-		public void Stop()
-		{
-			isPlaying = false;
 		}
 
 		public struct MainModule

@@ -10,20 +10,14 @@ namespace UnityEngine.Timeline
 	{
 		public override Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
 		{
-			ScriptPlayable<ActivationMixer> mixer = ScriptPlayable<ActivationMixer>.Create(graph, inputCount);
+			ScriptPlayable<ActivationMixer> mixer = ScriptPlayable<ActivationMixer>.Create(graph);
 			mixer.GetBehaviour().track = this;
 			return mixer;
 		}
 	}
 
-	public class ActivationPlayableAsset : PlayableAsset, ITimelineClipAsset
+	public class ActivationPlayableAsset : PlayableAsset
 	{
-		public ClipCaps clipCaps { get { return ClipCaps.None; } }
-
-		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-		{
-			return Playable.Create(graph);
-		}
 	}
 
 	internal class ActivationMixer : PlayableBehaviour
@@ -41,7 +35,7 @@ namespace UnityEngine.Timeline
 			{
 				return;
 			}
-			PlayableDirector director = (PlayableDirector)playable.GetGraph().GetResolver();
+			PlayableDirector director = playable.node.graph.director;
 			bool active = false;
 			foreach (TimelineClip clip in track.m_Clips)
 			{

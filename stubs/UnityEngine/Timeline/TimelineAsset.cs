@@ -42,7 +42,7 @@ namespace UnityEngine.Timeline
 					return m_FixedDuration;
 				}
 				double end = 0;
-				foreach (TrackAsset track in GetOutputTracks())
+				foreach (TrackAsset track in m_Tracks)
 				{
 					foreach (TimelineClip clip in track.m_Clips)
 					{
@@ -53,24 +53,12 @@ namespace UnityEngine.Timeline
 			}
 		}
 
-		public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset
+		public T CreateTrack<T>(string name) where T : TrackAsset
 		{
 			T track = (T)ScriptableObject.CreateInstance(typeof(T));
 			track.name = name;
-			if (parent != null)
-			{
-				parent.AddChild(track);
-			}
-			else
-			{
-				m_Tracks.Add(track);
-			}
+			m_Tracks.Add(track);
 			return track;
-		}
-
-		public T CreateTrack<T>(string name) where T : TrackAsset
-		{
-			return CreateTrack<T>(null, name);
 		}
 
 		public IEnumerable<TrackAsset> GetRootTracks()
@@ -78,46 +66,16 @@ namespace UnityEngine.Timeline
 			return m_Tracks;
 		}
 
-		// Every track with an output (group tracks left out), parents before their children.
-		public IEnumerable<TrackAsset> GetOutputTracks()
-		{
-			List<TrackAsset> found = new List<TrackAsset>();
-			foreach (TrackAsset track in m_Tracks)
-			{
-				AddOutputs(track, found);
-			}
-			return found;
-		}
-
-		private static void AddOutputs(TrackAsset track, List<TrackAsset> found)
-		{
-			if (!(track is GroupTrack))
-			{
-				found.Add(track);
-			}
-			foreach (TrackAsset child in track.GetChildTracks())
-			{
-				AddOutputs(child, found);
-			}
-		}
-
+		// Each track is an output, named by the track's name.
 		public override IEnumerable<PlayableBinding> outputs
 		{
 			get
 			{
-				foreach (TrackAsset track in GetOutputTracks())
+				foreach (TrackAsset track in m_Tracks)
 				{
-					foreach (PlayableBinding binding in track.outputs)
-					{
-						yield return binding;
-					}
+					yield return new PlayableBinding(track.name, track);
 				}
 			}
-		}
-
-		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-		{
-			return Playable.Create(graph);
 		}
 	}
 }

@@ -9,22 +9,10 @@ namespace UnityEngine.Timeline
 	{
 		[SerializeField]
 		protected internal List<TimelineClip> m_Clips = new List<TimelineClip>();
-		[SerializeField]
-		private List<TrackAsset> m_Children = new List<TrackAsset>();
 
 		public IEnumerable<TimelineClip> GetClips()
 		{
 			return m_Clips;
-		}
-
-		public IEnumerable<TrackAsset> GetChildTracks()
-		{
-			return m_Children;
-		}
-
-		internal void AddChild(TrackAsset track)
-		{
-			m_Children.Add(track);
 		}
 
 		// A clip of the track's [TrackClipType], placed after the last clip, 5 s long (Unity's default).
@@ -35,7 +23,7 @@ namespace UnityEngine.Timeline
 			return AddClip(ScriptableObject.CreateInstance(type));
 		}
 
-		public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
+		public TimelineClip CreateClip<T>() where T : PlayableAsset
 		{
 			return AddClip(ScriptableObject.CreateInstance(typeof(T)));
 		}
@@ -58,32 +46,12 @@ namespace UnityEngine.Timeline
 
 		public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
 		{
-			return Playable.Create(graph, inputCount);
+			return Playable.Create(graph);
 		}
-
-		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-		{
-			return Playable.Null;
-		}
-
-		public override IEnumerable<PlayableBinding> outputs
-		{
-			get { yield return new PlayableBinding(name, this); }
-		}
-	}
-
-	// Holds other tracks; no output of its own.
-	public class GroupTrack : TrackAsset
-	{
-		public override IEnumerable<PlayableBinding> outputs { get { yield break; } }
 	}
 
 	[TrackBindingType(typeof(Animator))]
 	public class AnimationTrack : TrackAsset
-	{
-	}
-
-	public class PlayableTrack : TrackAsset
 	{
 	}
 }

@@ -151,7 +151,7 @@ namespace UnityEngine.StandIn
 
 		private static PointerEventData NewData(GameObject target)
 		{
-			PointerEventData data = new PointerEventData(EventSystem.current);
+			PointerEventData data = new PointerEventData();
 			data.enterEventCamera = target == null ? null : Canvas.CameraFor(target);
 			return data;
 		}

@@ -9,10 +9,6 @@ namespace UnityEngine.UI
 	{
 	}
 
-	public class HorizontalLayoutGroup : LayoutGroup
-	{
-	}
-
 	public class ContentSizeFitter : MonoBehaviour
 	{
 		public void SetLayoutVertical()

@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 		public ScrollEvent onValueChanged
 		{
 			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
 		}
 
 		public float value

@@ -24,7 +24,6 @@ namespace UnityEngine.UI
 		public ToggleEvent onValueChanged
 		{
 			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
 		}
 
 		public bool isOn
