@@ -1,4 +1,4 @@
-// Stand-in of braneVan's ScreenshotCamera (renders the screen to an image and sends it to the printer; no renderer nor printer here): reports the print in the log.
+// Stand-in of braneVan's ScreenshotCamera (renders the screen for the printer): the certificate hides its print button, so only what Certificate.Print_CR needs to compile.
 using System.Collections;
 using UnityEngine;
 
@@ -8,8 +8,7 @@ namespace braneVan
 	{
 		public IEnumerator PrintScreen_CR()
 		{
-			yield return new WaitForEndOfFrame();
-			Debug.Log("[ScreenshotCamera] Screen sent to the printer");
+			yield break;
 		}
 	}
 }

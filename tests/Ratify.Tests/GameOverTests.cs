@@ -56,12 +56,9 @@ namespace Ratify.Tests
 			Assert.True(UIDirectory.Instance.Get("Certificate").IsOpen);
 			Assert.Equal("5", Text("GovernmentAcquired"));
 			Assert.Equal("11/15", Text("persuasivenessField"));
+			Assert.Throws<System.ArgumentException>(() => Program.Find("printButton"));
 
-			// printing reports the print and closes the certificate
-			Play.Do("click printButton");
-			Assert.False(UIDirectory.Instance.Get("Certificate").IsOpen);
-
-			Play.Do("click titlescreenButton", "wait 3");
+			Play.Do("click backButton", "click titlescreenButton", "wait 3");
 			Assert.True(UIDirectory.Instance.Get("Titlescreen").IsOpen);
 		}
 

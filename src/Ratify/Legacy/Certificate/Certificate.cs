@@ -53,7 +53,7 @@ namespace Ratify.UI
 
         protected override void HandleInitialize()
         {
-            printButton.onClick.AddListener(() => StartCoroutine(Print_CR()));
+            printButton.gameObject.SetActive(false);
 
             popupClose.onClick.AddListener(() =>
             {
