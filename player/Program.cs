@@ -23,6 +23,9 @@ namespace Ratify.Player
 
 		public static int Main(string[] args)
 		{
+			// the engine seeds its random numbers anew at each start; RATIFY_SEED fixes the seed so that a typed game replays
+			string seed = Environment.GetEnvironmentVariable("RATIFY_SEED");
+			UnityEngine.Random.InitState(seed != null ? int.Parse(seed, CultureInfo.InvariantCulture) : Environment.TickCount);
 			Start();
 			Console.WriteLine("Type 'help' for the commands.");
 			string line;

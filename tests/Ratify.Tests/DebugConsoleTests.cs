@@ -1,3 +1,4 @@
+using Ratify;
 using Ratify.Player;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -82,6 +83,19 @@ namespace Ratify.Tests
 			Type("fr 25");
 			Assert.Equal(20, Application.targetFrameRate);
 			Assert.Contains("fr does not exist", LogText());
+		}
+
+		[Fact]
+		public void PausedGameTakesNoTriggerUntilResumed()
+		{
+			Play.Start();
+			Play.Do("wait 2", "click newButton", "click historicalButton", "click Pawn(Clone)#2", "click confirmButton", "wait 3");
+			var session = GameManager.Instance.Session;
+			Play.Do("key BackQuote", "key F11", "drag Player Friend");
+			Assert.Null(session.InterviewContext.Value);
+
+			Play.Do("key F11", "drag Player Friend");
+			Assert.NotNull(session.InterviewContext.Value);
 		}
 	}
 }

@@ -29,6 +29,7 @@ namespace Ratify.Tests
 		public void NewGameFromTitleSavesAndLoadsTheMap()
 		{
 			Play.Start(Alice);
+			Assert.Equal("1.0 (-1)", Program.Find("BuildNumber").GetComponent<Text>().text);
 			Play.Do("wait 2", "click creditsButton");
 			Assert.True(Screen("Credits").IsOpen);
 			Play.Do("click backButton");

@@ -41,7 +41,7 @@ namespace UnityEngine
 
 	public static partial class Random
 	{
-		// a fixed seed (Engine.Reset restores it), so that a typed game plays the same again
+		// seed 0 until the host seeds it (the player: from the clock, or RATIFY_SEED); Engine.Reset restores 0 for the tests
 		private static System.Random random = new System.Random(0);
 
 		public static void InitState(int seed)

@@ -81,10 +81,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		// A blank engine asset (Sprite, AudioClip, Material, TextAsset, an empty prefab...) named after the path.
+		// A blank engine asset (Sprite, AudioClip, Material, an empty prefab...) named after the path; no text asset.
 		private static Object Placeholder(string path, Type type)
 		{
-			if (type != typeof(GameObject) && (type.Assembly != typeof(Object).Assembly || type.IsAbstract || type == typeof(Object)
+			if (type != typeof(GameObject) && (type.Assembly != typeof(Object).Assembly || type.IsAbstract || type == typeof(Object) || type == typeof(TextAsset)
 				|| typeof(Component).IsAssignableFrom(type) || !typeof(Object).IsAssignableFrom(type)))
 			{
 				return null;

@@ -17,7 +17,11 @@ namespace UnityEngine.StandIn
 		private static void EarlyFrame()
 		{
 			HostInput.Step();
-			PhysicsWorld.Step();
+			// physics steps with the fixed update, which does not run at time scale 0
+			if (Time.timeScale > 0f)
+			{
+				PhysicsWorld.Step();
+			}
 		}
 
 		private static void Reset()

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine.StandIn): the physics step at the start of each frame: joints, bodies, then
+// Stand-in of the Unity engine (UnityEngine.StandIn): the physics step at the start of each frame (none at time scale 0): joints, bodies, then
 // trigger overlaps. OnTriggerEnter/OnTriggerExit reach every MonoBehaviour (enabled or not, as in Unity) on both colliders'
 // objects and on their rigidbodies' objects; a collider disabled, deactivated or destroyed ends its overlaps with an Exit.
 using System.Collections.Generic;
