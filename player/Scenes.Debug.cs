@@ -23,7 +23,7 @@ namespace Ratify.Player
 			var extended = Panel<ExtendedPanelComponent>("ExtendedPanel", group);
 			Children(main, Panel<FrameStatsComponent>("FrameStats", group), Panel<PauseComponent>("Pause", group), extended, Panel<CommandComponent>("Command", group));
 			group = Kit.Get<Transform>(extended, "m_Group");
-			Children(extended, Panel<LogComponent>("Log", group), Panel<StatsComponent>("Stats", group), Panel<DebugObjectComponent>("DebugObjects", group));
+			Children(extended, Grouped(Panel<LogComponent>("Log", group), "m_LogText"), Grouped(Panel<StatsComponent>("Stats", group), "m_KeyText", "m_ValueText"), Panel<DebugObjectComponent>("DebugObjects", group));
 
 			Kit.Make<MinimalDebugConsole>("MinimalDebugConsole", canvas);
 		}
@@ -32,6 +32,16 @@ namespace Ratify.Player
 		{
 			var panel = Kit.Make<T>(name, parent);
 			Children(panel);
+			return panel;
+		}
+
+		/// <summary>Moves a panel's texts into its group, so that they hide as it closes.</summary>
+		private static T Grouped<T>(T panel, params string[] texts) where T : ConsoleComponent
+		{
+			foreach (var text in texts)
+			{
+				Kit.Get<Text>(panel, text).transform.SetParent(Kit.Get<Transform>(panel, "m_Group"), false);
+			}
 			return panel;
 		}
 

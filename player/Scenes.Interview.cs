@@ -163,9 +163,7 @@ namespace Ratify.Player
 			var entries = IvPool("characterPool", chat.gameObject, entry);
 			Kit.Set(entry.GetComponent<Toggle>(), "m_Group", entries.gameObject.AddComponent<ToggleGroup>());
 			Kit.Set(chat, "characterPool", entries);
-			Kit.Set(chat, "npcTextPool", IvPool("npcTextPool", chat.gameObject, IvLine("Them")));
-			Kit.Set(chat, "playerTextPool", IvPool("playerTextPool", chat.gameObject, IvLine("You")));
-			Kit.Set(chat, "transcriptLayout", Kit.Obj("transcriptLayout", chat).AddComponent<VerticalLayoutGroup>());
+			ChatTranscript(chat);
 			Kit.Fill(chat);
 
 			// The help reference: one toggle per entry, with its title and thumbnail
@@ -215,11 +213,18 @@ namespace Ratify.Player
 			return text;
 		}
 
-		private static GameObject IvLine(string speaker)
+		/// <summary>A chat log's transcript: both text pools on its layout, each line a linked text, so that the lines that
+		/// ChatLog puts last one by one make one list in the order said.</summary>
+		private static void ChatTranscript(ChatLog chat)
 		{
-			var line = Kit.Obj("Line", (Transform)null, false);
-			IvLinked(Kit.Obj(speaker, line.transform).AddComponent<TextMeshProUGUI>());
-			return line;
+			var layout = Kit.Obj("transcriptLayout", chat).AddComponent<VerticalLayoutGroup>();
+			Kit.Set(chat, "transcriptLayout", layout);
+			foreach (var speaker in new[] { "npcTextPool Them", "playerTextPool You" })
+			{
+				var pool = layout.gameObject.AddComponent<Pool>();
+				Kit.Set(pool, "template", IvLinked(Kit.Obj(speaker.Split(' ')[1], layout, false).AddComponent<TextMeshProUGUI>()).gameObject);
+				Kit.Set(chat, speaker.Split(' ')[0], pool);
+			}
 		}
 
 		/// <summary>A director playing label clips "Name@start" (or "Name@start+length") to the observer.</summary>

@@ -70,6 +70,8 @@ namespace Ratify.Player
 
 			// The player's pawn: grabbed on its body, its "Triggerer" finds states and interview ranges
 			var player = Piece("Player", mapRoot.transform, Vector3.zero);
+			// it stands in front of the characters, so that a touch on it, resting on one, finds the pawn
+			player.GetComponent<BoxCollider>().center = new Vector3(0, 0, -0.5f);
 			var triggerer = Kit.Obj("Triggerer", player);
 			Sphere(triggerer, 0.3f);
 			var playerTrigger = triggerer.AddComponent<TriggerListener>();
@@ -397,14 +399,12 @@ namespace Ratify.Player
 		/// <summary>The chat log, the help reference and the glossary its links open.</summary>
 		private static void BuildReferenceScreens(Transform canvas)
 		{
-			var chatLog = Kit.Screen<ChatLog>("ChatLog", canvas);
+			var chatLog = Kit.Obj("ChatLog", canvas, false).AddComponent<ChatLog>();
+			ChatTranscript(chatLog);
+			Kit.Fill(chatLog);
 			var entry = Template(Kit.Get<Pool>(chatLog, "characterPool"));
 			entry.AddComponent<Toggle>();
 			Kit.Fill(entry.AddComponent<ChatLogEntry>());
-			foreach (var pool in new[] { "npcTextPool", "playerTextPool" })
-			{
-				Kit.Obj("Text", Template(Kit.Get<Pool>(chatLog, pool))).AddComponent<TMPro.TextMeshProUGUI>();
-			}
 
 			var help = Kit.Screen<HelpReference>("HelpReference", canvas);
 			var content = Kit.Get<TMPro.TextMeshProUGUI>(help, "content");

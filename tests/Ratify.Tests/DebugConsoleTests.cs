@@ -39,6 +39,8 @@ namespace Ratify.Tests
 			Play.Do("type InputField nosuch 1");
 			Assert.Contains("seen in the panel", LogText());
 			Assert.Contains("nosuch does not exist", LogText());
+			Play.Do("click LogButton");
+			Assert.Throws<System.ArgumentException>(() => Program.Find("LogText"));
 
 			Play.Do("key BackQuote");
 			Assert.Throws<System.ArgumentException>(() => Program.Find("InputField"));

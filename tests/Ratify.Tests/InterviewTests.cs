@@ -100,7 +100,8 @@ namespace Ratify.Tests
 			Assert.Equal(1, session.GetTotalTokensAquired());
 
 			Play.Do("click chatLogButton");
-			Assert.Contains("text You#3: Captain! Might I have a word", Screen());
+			// the transcript in the order said: each line of the player's answered by the character's
+			Assert.Matches(@"text You\(Clone\): Captain! Might I have a word.*\n *text Them\(Clone\): .*\n *text You\(Clone\)#2: ", Screen());
 			Play.Do("click closeButton", "wait 1");
 
 			var saved = File.GetLastWriteTimeUtc(Path.Combine(Play.Server, "alice", "save.txt"));
@@ -146,7 +147,9 @@ namespace Ratify.Tests
 			Play.Do("link response 3");
 			Assert.True(Open("Glossary"));
 			Assert.Contains(GameManager.Instance.Strings.Get("Glossary/3/Term"), Screen());
-			Play.Do("click overlayCloseButton");
+			Play.Do("click overlayCloseButton", "click chatLogButton", "link Them(Clone) 3");
+			Assert.True(Open("Glossary"));
+			Play.Do("click overlayCloseButton", "click closeButton");
 
 			Choose("Why do some");
 			Play.Do("click Award1", "click nextButton", "click nextButton", "click nextButton", "wait 2", "drag Token(Clone) Tray", "wait 2");

@@ -70,11 +70,12 @@ namespace Ratify.Tests
 			var npcs = UnityEngine.Object.FindObjectsOfType<NPCPawn>().Where(x => x.Interviewable).ToArray();
 			Assert.Equal(3, npcs.Length);
 
-			Play.Do("drag Player " + npcs[0].name, "wait 1");
+			// the popup cancelled, the pawn resting on that character is dragged to another
+			Play.Do("drag Player " + npcs[0].name, "wait 1", "click cancelButton", "drag Player " + npcs[1].name, "wait 1");
 			Assert.Contains("You have 2 interviews left", Find<TMP_Text>("InterviewPopup/content").text);
 			Play.Do("click confirmButton", "wait 6");
 			Assert.Equal(GamePhase.Interview, Session.Phase);
-			Assert.Equal(npcs[0].Context, Session.InterviewContext.Value);
+			Assert.Equal(npcs[1].Context, Session.InterviewContext.Value);
 		}
 
 		[Fact]
