@@ -39,8 +39,12 @@ namespace Ratify.Player
 		private static void BuildEditorial()
 		{
 			var desk = EdTokens(Kit.Obj("EditorialController").AddComponent<EditorialController>());
+			// A camera canvas placed as the interview's (on its plane, 0.01 units a pixel), where the camera sees its texts
 			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
 			canvas.worldCamera = Camera.main;
+			canvas.transform.position = IvPlane(Screen.width / 2f, Screen.height / 2f);
+			canvas.transform.rotation = Camera.main.transform.rotation;
+			canvas.transform.localScale = Vector3.one * 0.01f;
 
 			// Stance buttons with their descriptions, then one toggle per pen name
 			var creator = Kit.Screen<PamphletCreator>("PamphletCreator", canvas.transform);
@@ -55,6 +59,7 @@ namespace Ratify.Player
 			var inspector = Kit.Screen<TokenInspector>("TokenInspector", canvas.transform);
 			var linker = Kit.Obj("GlossaryLinker", Kit.Get<GameObject>(inspector, "tutorialContainer").transform);
 			Kit.Set(linker.AddComponent<GlossaryLinker>(), "content", linker.AddComponent<StringReference>().GetComponent<TextMeshProUGUI>());
+			Kit.Screen<Glossary>("Glossary", canvas.transform);
 
 			// Publish, and the popups the animator's states show: "BadOn", "ConfirmOn", "Off" (both hidden)
 			var editorial = Kit.Obj("Editorial", canvas, false).AddComponent<Editorial>();
@@ -81,7 +86,8 @@ namespace Ratify.Player
 			section.position = desk.TransformPoint(new Vector3(0f, 1.5f, EdDesk));
 			var box = section.gameObject.AddComponent<BoxCollider>();
 			box.isTrigger = true;
-			box.size = new Vector3(8f, 4f, 6f);
+			// in the canvas's units (0.01)
+			box.size = new Vector3(800f, 400f, 600f);
 			var dropzone = section.gameObject.AddComponent<PampletDropzone>();
 			Kit.Set(dropzone, "dropzone", section.gameObject.AddComponent<Dropzone>());
 			Kit.Set(dropzone, "inkFx", new ParticleSystem[0]);

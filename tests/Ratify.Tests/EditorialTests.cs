@@ -115,5 +115,14 @@ namespace Ratify.Tests
 			Assert.Equal(GamePhase.CreatePamphlet, session.Phase);
 			Assert.Empty(session.Pamplet.Tokens);
 		}
+
+		[Fact]
+		public void PamphletWithNoTokenForThePlayersSideLeftIsPublished()
+		{
+			var session = Resume(true, 7);
+			Play.Do("drag Token(Clone) DropZone", "wait 3", "click publishButton", "wait 1", "click confirmPublishButton", "wait 1");
+			Assert.Equal(GamePhase.DistributePamplet, session.Phase);
+			Assert.Equal(0, session.Pamplet.Persuasiveness);
+		}
 	}
 }

@@ -28,6 +28,7 @@ namespace Ratify
 		private Editorial editorialUI;
 		private TokenInspector tokenInspectorUI;
 		private List<PampletSection> sections = new List<PampletSection>();
+		private int incoming;
 
 		public IEnumerator Initialize(Session session)
 		{
@@ -112,6 +113,8 @@ namespace Ratify
 		private void HandleTokenAdded(Token token)
 		{
 			tray.Remove(token);
+			incoming++;
+			editorialUI.SetPublishButton(false);
 			token.transform.SetParent(transform, false);
 			token.gameObject.SetActive(false);
 
@@ -122,14 +125,15 @@ namespace Ratify
 		private void HandleSectionAdded(PampletSection section)
 		{
 			sections.Add(section);
-			editorialUI.SetPublishButton(true);
+			incoming--;
+			editorialUI.SetPublishButton(incoming == 0);
 		}
 
 		private void HandleSectionRemoved(PampletSection section)
 		{
 			sections.Remove(section);
 			pampletUI.RemoveSection(section);
-			editorialUI.SetPublishButton(sections.Count > 0);
+			editorialUI.SetPublishButton(sections.Count > 0 && incoming == 0);
 
 			var token = section.Token;
 			token.gameObject.SetActive(true);
@@ -140,7 +144,7 @@ namespace Ratify
 		private void HandlePublish()
 		{
 			var stance = session.Customization.Stance.Value;
-			if (sections.Any(x => x.Token.Data.Stance == stance))
+			if (sections.Any(x => x.Token.Data.Stance == stance) || !tray.GetTokens().Any(x => x.Data.Stance == stance))
 			{
 				editorialUI.ShowConfirmPopup();
 			}
