@@ -227,6 +227,15 @@ namespace Ratify.Player
 					Console.WriteLine("[canvas] " + line);
 				}
 			}
+			// a convention's popup in the world while open, named by its state
+			foreach (var popup in UnityEngine.Object.FindObjectsOfType<StatePopup>().Where(x => x.GetComponentInParent<ConventionPawn>() != null && x.transform.Find("PopupCanvasGroup").gameObject.activeSelf))
+			{
+				Console.WriteLine("[StatePopup " + popup.GetComponentInParent<State>().Data.DisplayName + "]");
+				foreach (var line in popup.GetComponentsInChildren<Transform>().Select(x => Describe(x.gameObject)).Where(x => x != null))
+				{
+					Console.WriteLine("  " + line);
+				}
+			}
 			// numbered as Find counts them; a token says which it is
 			var counts = new Dictionary<string, int>();
 			var world = new List<string>();
@@ -245,6 +254,13 @@ namespace Ratify.Player
 			if (world.Count > 0)
 			{
 				Console.WriteLine("[world] " + string.Join(", ", world));
+			}
+			// the map's camera: where it looks, and its zoom as MapDirector weighs the near camera against the far one
+			foreach (var director in UnityEngine.Object.FindObjectsOfType<MapDirector>())
+			{
+				var weights = Kit.Get<float[]>(Kit.Get<Cinemachine.CinemachineMixingCamera>(director, "freelookCamera"), "m_Weights");
+				var at = Kit.Get<Transform>(director, "freelookTarget").position;
+				Console.WriteLine("[camera] looks at (" + Number(at.x) + ", " + Number(at.y) + "), zoom " + Number(weights[0]));
 			}
 			foreach (var label in HostGUI.Labels)
 			{
@@ -268,6 +284,11 @@ namespace Ratify.Player
 			{
 				return "toggle " + go.name + (toggle.isOn ? " [x]" : " [ ]");
 			}
+			var bar = go.GetComponent<Scrollbar>();
+			if (bar != null)
+			{
+				return "slider " + go.name + ": " + Number(bar.value) + (bar.interactable ? "" : " (off)");
+			}
 			var input = go.GetComponent<InputField>();
 			if (input != null)
 			{
@@ -288,7 +309,17 @@ namespace Ratify.Player
 			{
 				return "image " + go.name + ": " + image.sprite.name;
 			}
+			// a filled image without a sprite (a pie chart's slice): how much of it is filled
+			if (image != null && image.fillAmount > 0)
+			{
+				return "image " + go.name + ": fill " + Number(image.fillAmount);
+			}
 			return null;
+		}
+
+		private static string Number(float value)
+		{
+			return value.ToString("0.###", CultureInfo.InvariantCulture);
 		}
 
 		private static Vector2 ScreenPoint(GameObject go)

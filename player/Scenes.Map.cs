@@ -116,6 +116,8 @@ namespace Ratify.Player
 			Kit.Set(freelook.gameObject.AddComponent<FreelookCamera>(), "moveTarget", target);
 			var edge = freelook.gameObject.AddComponent<EdgePanner>();
 			Kit.Set(edge, "moveTarget", target);
+			// the map's plane as the panner counts it: the left edge moves it "up", so up is west and each edge pans toward itself
+			Kit.Set(edge, "planeUp", Vector3.left);
 			edge.enabled = false;
 			Kit.Set(director, "freelookTarget", target.transform);
 			Kit.Set(director, "touchZoomSensitivity", 0.001f);
@@ -170,8 +172,14 @@ namespace Ratify.Player
 			convention.AddComponent<Clickable>();
 			Kit.Obj("Sprite", convention).AddComponent<SpriteRenderer>();
 			var pawn = convention.AddComponent<ConventionPawn>();
-			Kit.Set(pawn, "popup", Popup(convention.transform));
+			var popup = Popup(convention.transform);
+			Kit.Set(pawn, "popup", popup);
 			Kit.Fill(pawn);
+			// the popup's content shows from its "On" animation to its "Off" one, which it starts in whenever the pawn shows
+			var content = popup.transform.Find("PopupCanvasGroup").gameObject;
+			UnityEngine.StandIn.AnimatorStates.Add(popup.GetComponent<Animator>(), "On", Reveal.Of(content, true));
+			UnityEngine.StandIn.AnimatorStates.Add(popup.GetComponent<Animator>(), "Off", Reveal.Of(content, false));
+			UnityEngine.StandIn.AnimatorStates.SetDefault(popup.GetComponent<Animator>(), "Off");
 			return Kit.Fill(state);
 		}
 
@@ -237,7 +245,10 @@ namespace Ratify.Player
 			return Kit.Fill(popup);
 		}
 
-		/// <summary>A state pie chart with its four slices (federalist, its change, anti-federalist change, anti-federalist).</summary>
+		// A state pie chart's slices in StatePieChart's order
+		private static readonly string[] sliceNames = { "Federalist", "FederalistChange", "AntiFederalistChange", "AntiFederalist" };
+
+		/// <summary>A state pie chart with its four slices, filled images without a sprite.</summary>
 		private static StatePieChart Pie(Transform parent)
 		{
 			var chart = Kit.Obj("StatePieChart", parent).AddComponent<StatePieChart>();
@@ -247,7 +258,7 @@ namespace Ratify.Player
 			for (int i = 0; i < 4; i++)
 			{
 				var slice = Activator.CreateInstance(type, true);
-				type.GetField("Image").SetValue(slice, Kit.Obj("Slice" + i, pie).AddComponent<Image>());
+				type.GetField("Image").SetValue(slice, Kit.Obj(sliceNames[i], pie).AddComponent<Image>());
 				slices.SetValue(slice, i);
 			}
 			Kit.Set(pie, "slices", slices);
@@ -344,6 +355,7 @@ namespace Ratify.Player
 			{
 				var stateOverlay = Kit.Obj(data.Abbreviation, overlayUI).AddComponent<StateOverlay>();
 				Kit.Set(stateOverlay, "state", data);
+				Kit.Set(stateOverlay, "label", Kit.Obj("label", stateOverlay).AddComponent<TMPro.TextMeshProUGUI>());
 				Kit.Set(stateOverlay, "statePieChart", Pie(stateOverlay.transform));
 				Kit.Fill(stateOverlay);
 			}
@@ -370,10 +382,18 @@ namespace Ratify.Player
 
 			var results = Kit.Screen<RoundResults>("RoundResults", canvas);
 			Kit.Set(results, "stateResults", GameManager.Instance.Database.Get<Data.State>().Select(x => Kit.Make<StateResults>("StateResults", results)).ToArray());
-			Kit.Set(results, "starSlots", Enumerable.Range(1, 3).Select(i => Kit.Obj("Star" + i, results).AddComponent<Image>()).ToArray());
-			foreach (var star in Kit.Get<Image[]>(results, "starSlots"))
+			foreach (var state in Kit.Get<StateResults[]>(results, "stateResults"))
 			{
-				Kit.Obj("Star", star, false).AddComponent<Image>();
+				// the bonus message shows only while StateResults shows its container (hidden until it appears with a bonus)
+				var bonus = Kit.Get<GameObject>(state, "bonusContainer");
+				bonus.SetActive(false);
+				Kit.Get<TMPro.TextMeshProUGUI>(state, "bonusMessage").transform.SetParent(bonus.transform, false);
+			}
+			Kit.Set(results, "starSlots", Enumerable.Range(1, 3).Select(i => Kit.Obj("Star" + i, results).AddComponent<Image>()).ToArray());
+			foreach (var slot in Kit.Get<Image[]>(results, "starSlots"))
+			{
+				slot.sprite = Resources.Load<Sprite>("Sprites/UI/EmptyStar");
+				Kit.Obj("Star", slot, false).AddComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/UI/FullStar");
 			}
 			Kit.Set(results, "starCurve", AnimationCurve.Linear(0, 0, 1, 1));
 			Kit.Set(results, "numberCurve", AnimationCurve.Linear(0, 0, 1, 1));

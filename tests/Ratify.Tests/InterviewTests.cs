@@ -37,7 +37,7 @@ namespace Ratify.Tests
 		}
 
 		/// <summary>What 'list' prints.</summary>
-		private static string Screen()
+		internal static string Screen()
 		{
 			var old = Console.Out;
 			var text = new StringWriter();

@@ -139,16 +139,15 @@ namespace Ratify.Tests
 		{
 			Continue(s =>
 			{
-				Printed(s, 1, 2);
+				Printed(s, 3, 2);
 				var conventions = s.Conventions.Select(x => s.GetStateMemento(x.Value)).ToList();
-				foreach (var state in conventions.Take(1).Concat(conventions.Skip(4).Take(5)))
+				foreach (var state in conventions.Take(7))
 				{
 					state.FinalStance.Value = s.Customization.Stance.Value;
 				}
-				foreach (var state in conventions.Skip(1).Take(3))
-				{
-					state.Attitude = new Attitude(0.8f);
-				}
+				// this round's conventions: South Carolina and New Hampshire (the ninth) ratify, Virginia rejects
+				conventions[7].Attitude = conventions[8].Attitude = new Attitude(0.8f);
+				conventions[9].Attitude = new Attitude(-0.8f);
 			});
 			PlacePress("Virginia");
 			Assert.True(Session.HasGameEndedEarly);
@@ -157,6 +156,25 @@ namespace Ratify.Tests
 
 			Play.Do("click continueButton", "wait 2");
 			Assert.True(UIDirectory.Instance.Get("RoundResults").IsOpen);
+
+			// the bonus only where earned: on the ninth ratification
+			Play.Do("wait 6");
+			Assert.Equal("NH", Program.Find("bonusMessage").transform.parent.parent.Find("abbreviation").GetComponent<TMP_Text>().text);
+			Assert.Throws<ArgumentException>(() => Program.Find("bonusMessage#2"));
+		}
+
+		[Fact]
+		public void TheCameraLineFollowsTheZoomSliderAndAHeldPawnAtTheBottomEdgePansTheViewSouth()
+		{
+			Continue(s => Printed(s, 1, 2));
+			Play.Do("wait 1", "slide zoomSlider 0.3", "drag Georgia NewHampshire", "drag Georgia NewHampshire");
+			Assert.Matches(@"slider zoomSlider: 0\.3\s[\s\S]*\[camera\] looks at \(.+\), zoom 0\.3\s", InterviewTests.Screen());
+
+			var view = Program.Find("FreelookTarget").transform;
+			var before = view.position;
+			Play.Do("hold Press");
+			Assert.True(view.position.y < before.y - 0.1f);
+			Assert.Equal(before.x, view.position.x, 3);
 		}
 	}
 }
