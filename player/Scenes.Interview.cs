@@ -219,12 +219,16 @@ namespace Ratify.Player
 		{
 			var layout = Kit.Obj("transcriptLayout", chat).AddComponent<VerticalLayoutGroup>();
 			Kit.Set(chat, "transcriptLayout", layout);
-			foreach (var speaker in new[] { "npcTextPool Them", "playerTextPool You" })
-			{
-				var pool = layout.gameObject.AddComponent<Pool>();
-				Kit.Set(pool, "template", IvLinked(Kit.Obj(speaker.Split(' ')[1], layout, false).AddComponent<TextMeshProUGUI>()).gameObject);
-				Kit.Set(chat, speaker.Split(' ')[0], pool);
-			}
+			Kit.Set(chat, "npcTextPool", ChatPool(layout, "Them"));
+			Kit.Set(chat, "playerTextPool", ChatPool(layout, "You"));
+		}
+
+		/// <summary>A pool on the transcript's layout whose lines are linked texts named after their speaker.</summary>
+		private static Pool ChatPool(VerticalLayoutGroup layout, string speaker)
+		{
+			var pool = layout.gameObject.AddComponent<Pool>();
+			Kit.Set(pool, "template", IvLinked(Kit.Obj(speaker, layout, false).AddComponent<TextMeshProUGUI>()).gameObject);
+			return pool;
 		}
 
 		/// <summary>A director playing label clips "Name@start" (or "Name@start+length") to the observer.</summary>
