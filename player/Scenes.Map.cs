@@ -422,18 +422,24 @@ namespace Ratify.Player
 			var chatLog = Kit.Obj("ChatLog", canvas, false).AddComponent<ChatLog>();
 			ChatTranscript(chatLog);
 			Kit.Fill(chatLog);
-			var entry = Template(Kit.Get<Pool>(chatLog, "characterPool"));
-			entry.AddComponent<Toggle>();
+			var entry = ToggleTemplate(Kit.Get<Pool>(chatLog, "characterPool"));
 			Kit.Fill(entry.AddComponent<ChatLogEntry>());
 
 			var help = Kit.Screen<HelpReference>("HelpReference", canvas);
 			var content = Kit.Get<TMPro.TextMeshProUGUI>(help, "content");
 			Kit.Set(content.gameObject.AddComponent<GlossaryLinker>(), "content", content);
-			var helpEntry = Template(Kit.Get<Pool>(help, "entryPool"));
-			helpEntry.AddComponent<Toggle>();
+			var helpEntry = ToggleTemplate(Kit.Get<Pool>(help, "entryPool"));
 			Kit.Obj("Title", helpEntry).AddComponent<TMPro.TextMeshProUGUI>();
 			Kit.Obj("Thumbnail", helpEntry).AddComponent<Image>();
 			Kit.Screen<Glossary>("Glossary", canvas);
+		}
+
+		/// <summary>A pool's template with a toggle in one group with its copies: one entry on at a time, as in the interview.</summary>
+		private static GameObject ToggleTemplate(Pool pool)
+		{
+			var template = Template(pool);
+			Kit.Set(template.AddComponent<Toggle>(), "m_Group", pool.gameObject.AddComponent<ToggleGroup>());
+			return template;
 		}
 
 		/// <summary>A pool's template: its first child, inactive.</summary>

@@ -177,5 +177,25 @@ namespace Ratify.Tests
 			Assert.True(view.position.y < before.y - 0.1f);
 			Assert.Equal(before.x, view.position.x, 3);
 		}
+
+		[Fact]
+		public void TheChatLogAndHelpReferenceShowTheEntryPickedWithOnlyItOn()
+		{
+			// the example game up to the map after two interviews: the friend's, then Rev. Hale's
+			Play.Start("{\"user\": \"alice\", \"online\": true}");
+			Play.Do(System.IO.File.ReadAllLines(WholeGameTests.Example()).Select(x => x.Trim()).Where(x => x.Length > 0 && !x.StartsWith("#")).TakeWhile(x => x != "drag Player CT-Farm").ToArray());
+			Func<string, bool> on = name => Program.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn;
+
+			Play.Do("click chatLogButton", "click characterPool/Item(Clone)#2");
+			Assert.Equal("Eliza Porter", Find<TMP_Text>("headerName").text);
+			Play.Do("click characterPool/Item(Clone)");
+			Assert.Equal("Rev. Nathaniel Hale", Find<TMP_Text>("headerName").text);
+			Assert.True(on("characterPool/Item(Clone)"));
+			Assert.False(on("characterPool/Item(Clone)#2"));
+
+			Play.Do("click closeButton", "click helpButton", "click entryPool/Item(Clone)#4", "click entryPool/Item(Clone)");
+			Assert.Equal(GameManager.Instance.Database.Get<HelpReferenceEntry>().First().Title, Find<TMP_Text>("HelpReference/title").text);
+			Assert.False(on("entryPool/Item(Clone)#4"));
+		}
 	}
 }

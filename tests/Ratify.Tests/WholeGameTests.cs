@@ -9,7 +9,7 @@ namespace Ratify.Tests
 {
 	public class WholeGameTests
 	{
-		private static string Example([CallerFilePath] string here = null)
+		internal static string Example([CallerFilePath] string here = null)
 		{
 			return Path.Combine(Path.GetDirectoryName(here), "..", "..", "player", "examples", "whole-game.txt");
 		}
