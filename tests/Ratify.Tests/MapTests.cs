@@ -183,7 +183,7 @@ namespace Ratify.Tests
 		{
 			// the example game up to the map after two interviews: the friend's, then Rev. Hale's
 			Play.Start("{\"user\": \"alice\", \"online\": true}");
-			Play.Do(System.IO.File.ReadAllLines(WholeGameTests.Example()).Select(x => x.Trim()).Where(x => x.Length > 0 && !x.StartsWith("#")).TakeWhile(x => x != "drag Player CT-Farm").ToArray());
+			Play.Do(WholeGameTests.Example().TakeWhile(x => x != "drag Player CT-Farm").ToArray());
 			Func<string, bool> on = name => Program.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn;
 
 			Play.Do("click chatLogButton", "click characterPool/Item(Clone)#2");

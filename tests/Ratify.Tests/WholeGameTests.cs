@@ -9,9 +9,11 @@ namespace Ratify.Tests
 {
 	public class WholeGameTests
 	{
-		internal static string Example([CallerFilePath] string here = null)
+		/// <summary>The commands of the example game (player/examples/whole-game.txt), as the player reads them.</summary>
+		internal static string[] Example([CallerFilePath] string here = null)
 		{
-			return Path.Combine(Path.GetDirectoryName(here), "..", "..", "player", "examples", "whole-game.txt");
+			return File.ReadAllLines(Path.Combine(Path.GetDirectoryName(here), "..", "..", "player", "examples", "whole-game.txt"))
+				.Select(x => x.Trim()).Where(x => x.Length > 0 && !x.StartsWith("#")).ToArray();
 		}
 
 		/// <summary>The example game (player/examples/whole-game.txt) typed as the player reads it, through every real hand-off:
@@ -21,7 +23,7 @@ namespace Ratify.Tests
 		{
 			Play.Start("{\"user\": \"alice\", \"online\": true}");
 			Session ended = null;
-			foreach (var line in File.ReadAllLines(Example()).Select(x => x.Trim()).Where(x => x.Length > 0 && !x.StartsWith("#")))
+			foreach (var line in Example())
 			{
 				Program.Execute(line);
 				if (ended == null && UIDirectory.Instance.Exists("GameOver") && UIDirectory.Instance.Get("GameOver").IsOpen)
