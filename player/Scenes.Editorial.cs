@@ -48,12 +48,7 @@ namespace Ratify.Player
 
 			// Stance buttons with their descriptions, then one toggle per pen name
 			var creator = Kit.Screen<PamphletCreator>("PamphletCreator", canvas.transform);
-			var names = Kit.Get<Pool>(creator, "namePool");
-			var group = names.gameObject.AddComponent<ToggleGroup>();
-			var name = Kit.Obj("Name", names, false).AddComponent<Toggle>();
-			Kit.Set(name, "m_Group", group);
-			Kit.Obj("Text", name).AddComponent<TextMeshProUGUI>();
-			Kit.Set(names, "template", name.gameObject);
+			Kit.Obj("Text", Kit.ToggleTemplate(Kit.Get<Pool>(creator, "namePool"), "Name")).AddComponent<TextMeshProUGUI>();
 
 			// The inspector's tutorial text: a string reference with glossary links
 			var inspector = Kit.Screen<TokenInspector>("TokenInspector", canvas.transform);

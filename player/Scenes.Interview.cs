@@ -155,31 +155,9 @@ namespace Ratify.Player
 			}
 			Kit.Set(inspector, "characterThumbs", thumbs);
 
-			// The chat log: one toggle per interview, the lines said by the player ("You") and the character ("Them")
-			var chat = Kit.Obj("ChatLog", canvas, false).AddComponent<ChatLog>();
-			var entry = Kit.Obj("Entry", chat, false);
-			entry.AddComponent<Toggle>();
-			Kit.Fill(entry.AddComponent<ChatLogEntry>());
-			var entries = IvPool("characterPool", chat.gameObject, entry);
-			Kit.Set(entry.GetComponent<Toggle>(), "m_Group", entries.gameObject.AddComponent<ToggleGroup>());
-			Kit.Set(chat, "characterPool", entries);
-			ChatTranscript(chat);
-			Kit.Fill(chat);
+			// The chat log, the help reference and the glossary, as on the map
+			BuildReferenceScreens(canvas.transform);
 
-			// The help reference: one toggle per entry, with its title and thumbnail
-			var help = Kit.Obj("HelpReference", canvas, false).AddComponent<HelpReference>();
-			var topic = Kit.Obj("Topic", help, false);
-			var topicToggle = topic.AddComponent<Toggle>();
-			Kit.Obj("Title", topic.transform).AddComponent<TextMeshProUGUI>();
-			Kit.Obj("Thumbnail", topic.transform).AddComponent<Image>();
-			var topics = IvPool("entryPool", help.gameObject, topic);
-			Kit.Set(topicToggle, "m_Group", topics.gameObject.AddComponent<ToggleGroup>());
-			Kit.Set(help, "entryPool", topics);
-			Kit.Set(help, "content", IvLinked(Kit.Obj("helpText", help).AddComponent<TextMeshProUGUI>()));
-			Kit.Set(help, "transcriptLayout", Kit.Obj("transcriptLayout", help).AddComponent<VerticalLayoutGroup>());
-			Kit.Fill(help);
-
-			Kit.Screen<Glossary>("Glossary", canvas.transform);
 			var hud = Kit.Screen<HUD>("HUD", canvas.transform);
 			var chatButton = Kit.Obj("chatLogButton", hud).AddComponent<Button>();
 			chatButton.onClick.AddListener(() => UIDirectory.Instance.Get("ChatLog").Open());

@@ -364,7 +364,7 @@ namespace Ratify.Player
 
 			// Active though closed, as the overlay: the game fills it before it first opens
 			var timelineUI = Kit.Make<Ratify.UI.Timeline>("Timeline", canvas);
-			var item = Template(Kit.Get<Pool>(timelineUI, "statePool"));
+			var item = Kit.Template(Kit.Get<Pool>(timelineUI, "statePool"));
 			Kit.Obj("Abbreviation", item).AddComponent<TMPro.TextMeshProUGUI>();
 			foreach (var frame in new[] { "AntiFrame", "FedFrame", "NeutralFrame" })
 			{
@@ -379,7 +379,7 @@ namespace Ratify.Player
 			Kit.Screen<MapBanner>("Footer", canvas);
 			Kit.Screen<MapHelper>("MapHelper", canvas);
 			var pointers = Kit.Screen<InterviewPointers>("InterviewPointers", canvas);
-			Kit.Fill(Template(Kit.Get<Pool>(pointers, "pool")).AddComponent<Ratify.UI.Pointer>());
+			Kit.Fill(Kit.Template(Kit.Get<Pool>(pointers, "pool")).AddComponent<Ratify.UI.Pointer>());
 			Kit.Screen<InterviewPopup>("InterviewPopup", canvas);
 
 			var results = Kit.Screen<RoundResults>("RoundResults", canvas);
@@ -422,33 +422,15 @@ namespace Ratify.Player
 			var chatLog = Kit.Obj("ChatLog", canvas, false).AddComponent<ChatLog>();
 			ChatTranscript(chatLog);
 			Kit.Fill(chatLog);
-			var entry = ToggleTemplate(Kit.Get<Pool>(chatLog, "characterPool"));
+			var entry = Kit.ToggleTemplate(Kit.Get<Pool>(chatLog, "characterPool"));
 			Kit.Fill(entry.AddComponent<ChatLogEntry>());
 
 			var help = Kit.Screen<HelpReference>("HelpReference", canvas);
-			var content = Kit.Get<TMPro.TextMeshProUGUI>(help, "content");
-			Kit.Set(content.gameObject.AddComponent<GlossaryLinker>(), "content", content);
-			var helpEntry = ToggleTemplate(Kit.Get<Pool>(help, "entryPool"));
+			IvLinked(Kit.Get<TMPro.TextMeshProUGUI>(help, "content"));
+			var helpEntry = Kit.ToggleTemplate(Kit.Get<Pool>(help, "entryPool"));
 			Kit.Obj("Title", helpEntry).AddComponent<TMPro.TextMeshProUGUI>();
 			Kit.Obj("Thumbnail", helpEntry).AddComponent<Image>();
 			Kit.Screen<Glossary>("Glossary", canvas);
-		}
-
-		/// <summary>A pool's template with a toggle in one group with its copies: one entry on at a time, as in the interview.</summary>
-		private static GameObject ToggleTemplate(Pool pool)
-		{
-			var template = Template(pool);
-			Kit.Set(template.AddComponent<Toggle>(), "m_Group", pool.gameObject.AddComponent<ToggleGroup>());
-			return template;
-		}
-
-		/// <summary>A pool's template: its first child, inactive.</summary>
-		private static GameObject Template(Pool pool)
-		{
-			var template = Kit.Obj("Item", pool, false);
-			template.transform.SetAsFirstSibling();
-			Kit.Set(pool, "template", template);
-			return template;
 		}
 	}
 }

@@ -112,12 +112,7 @@ namespace Ratify.Player
 
 			// One toggle per pawn, copied from the pool's first child
 			var creator = Kit.Screen<CharacterCreator>("CharacterCreator", canvas.transform);
-			var pool = Kit.Get<Pool>(creator, "pawnPool");
-			var group = pool.gameObject.AddComponent<ToggleGroup>();
-			var pawn = Kit.Obj("Pawn", pool, false).AddComponent<Toggle>();
-			Kit.Set(pawn, "m_Group", group);
-			Kit.Obj("Image", pawn).AddComponent<Image>();
-			Kit.Set(pool, "template", pawn.gameObject);
+			Kit.Obj("Image", Kit.ToggleTemplate(Kit.Get<Pool>(creator, "pawnPool"), "Pawn")).AddComponent<Image>();
 
 			Disconnected(Kit.Screen<DisconnectedNewUI>("DisconnectedNew", canvas.transform), "The server cannot be reached.");
 			Disconnected(Kit.Screen<DisconnectedLoadUI>("DisconnectedLoad", canvas.transform), "The server cannot be reached.");
