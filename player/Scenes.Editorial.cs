@@ -39,12 +39,7 @@ namespace Ratify.Player
 		private static void BuildEditorial()
 		{
 			var desk = EdTokens(Kit.Obj("EditorialController").AddComponent<EditorialController>());
-			// A camera canvas placed as the interview's (on its plane, 0.01 units a pixel), where the camera sees its texts
-			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
-			canvas.worldCamera = Camera.main;
-			canvas.transform.position = IvPlane(Screen.width / 2f, Screen.height / 2f);
-			canvas.transform.rotation = Camera.main.transform.rotation;
-			canvas.transform.localScale = Vector3.one * 0.01f;
+			var canvas = IvCanvas();
 
 			// Stance buttons with their descriptions, then one toggle per pen name
 			var creator = Kit.Screen<PamphletCreator>("PamphletCreator", canvas.transform);

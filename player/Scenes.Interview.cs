@@ -21,6 +21,17 @@ namespace Ratify.Player
 			return camera.transform.TransformPoint(new Vector3((x - Screen.width / 2f) * 0.01f, (y - Screen.height / 2f) * 0.01f, depth));
 		}
 
+		/// <summary>A camera canvas on the interview's plane (0.01 units a pixel), where the camera sees its texts.</summary>
+		private static Canvas IvCanvas()
+		{
+			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
+			canvas.worldCamera = Camera.main;
+			canvas.transform.position = IvPlane(Screen.width / 2f, Screen.height / 2f);
+			canvas.transform.rotation = Camera.main.transform.rotation;
+			canvas.transform.localScale = Vector3.one * 0.01f;
+			return canvas;
+		}
+
 		private static void BuildInterview()
 		{
 			var camera = Camera.main;
@@ -82,11 +93,7 @@ namespace Ratify.Player
 
 		private static void BuildInterviewUI()
 		{
-			var canvas = Kit.Obj("Canvas").AddComponent<Canvas>();
-			canvas.worldCamera = Camera.main;
-			canvas.transform.position = IvPlane(Screen.width / 2f, Screen.height / 2f);
-			canvas.transform.rotation = Camera.main.transform.rotation;
-			canvas.transform.localScale = Vector3.one * 0.01f;
+			var canvas = IvCanvas();
 
 			// Three option containers, each with an action, a deposit and an award, and its own deposit timeline
 			var ui = Kit.Screen<Interview>("Interview", canvas.transform);
