@@ -13,7 +13,6 @@ namespace Ratify.Tests
 {
 	public class FrontendTests
 	{
-		private const string Alice = "{\"user\": \"alice\", \"online\": true}";
 
 		private static UIRoot Screen(string name)
 		{
@@ -28,7 +27,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void NewGameFromTitleSavesAndLoadsTheMap()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Assert.Equal("1.0 (-1)", Program.Find("BuildNumber").GetComponent<Text>().text);
 			Play.Do("wait 2", "click creditsButton");
 			Assert.True(Screen("Credits").IsOpen);
@@ -52,7 +51,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void WithASaveContinueResumesItsPhaseAndNewAsksFirst()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			var saved = GameManager.Instance.GenerateNewGame(GameManager.Instance.Database.Get<Mode>(Constants.Modes.FREEPLAY));
 			saved.Phase = GamePhase.CreatePamphlet;
 			GameManager.Instance.StartCoroutine(Object.FindObjectOfType<SaveManager>().NewGame(saved, new Ref<bool>()));

@@ -14,12 +14,11 @@ namespace Ratify.Tests
 {
 	public class InterviewTests
 	{
-		private const string Alice = "{\"user\": \"alice\", \"online\": true}";
 
 		/// <summary>A new game saved, then resumed in an interview as a saved game resumes, holding the given tokens.</summary>
 		private static Session Interview(string context, params string[] tokens)
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Play.Do("wait 2");
 			var game = GameManager.Instance;
 			var session = game.GenerateNewGame(game.Database.Get<Mode>(Constants.Modes.HISTORICAL));

@@ -24,7 +24,7 @@ namespace Ratify.Tests
 		/// <summary>A new game made on the title, changed, saved, then continued from the title as a player resumes it.</summary>
 		private static void Continue(Action<Session> prepare)
 		{
-			Play.Start("{\"user\": \"alice\", \"online\": true}");
+			Play.Start(Play.Alice);
 			Play.Do("wait 2", "click newButton", "click historicalButton", "click confirmButton", "click Pawn(Clone)#2", "click confirmButton", "wait 3");
 			var db = GameManager.Instance.Database;
 			Session.Customization.Stance.Value = db.Get<Stance>(Constants.Stances.FEDERALIST);
@@ -182,7 +182,7 @@ namespace Ratify.Tests
 		public void TheChatLogAndHelpReferenceShowTheEntryPickedWithOnlyItOn()
 		{
 			// the example game up to the map after two interviews: the friend's, then Rev. Hale's
-			Play.Start("{\"user\": \"alice\", \"online\": true}");
+			Play.Start(Play.Alice);
 			Play.Do(WholeGameTests.Example().TakeWhile(x => x != "drag Player CT-Farm").ToArray());
 			Func<string, bool> on = name => Program.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn;
 

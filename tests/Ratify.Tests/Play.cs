@@ -11,6 +11,9 @@ namespace Ratify.Tests
 	/// <summary>Starts the game as the player does, on a fresh engine and a fresh teacher-tool folder.</summary>
 	public static class Play
 	{
+		/// <summary>The teacher-tool settings of alice, signed in and online.</summary>
+		public const string Alice = "{\"user\": \"alice\", \"online\": true}";
+
 		public static string Server { get; private set; }
 
 		public static void Start(string settings = null)

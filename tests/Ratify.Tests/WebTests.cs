@@ -20,7 +20,6 @@ namespace Ratify.Tests
 	/// <summary>The teacher-tool connection: WebManager and SaveManager as the game calls them, on the server's stand-in.</summary>
 	public class WebTests
 	{
-		private const string Alice = "{\"user\": \"alice\", \"online\": true}";
 		private static readonly string[] NewGame = { "wait 2", "click newButton", "click historicalButton", "click confirmButton", "click Pawn(Clone)#2", "click confirmButton", "wait 3" };
 
 		private static void Settings(string user, bool online)
@@ -75,7 +74,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void SavedSessionReadsBackEqualAndSavesCommitStats()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Play.Do("wait 2");
 			GameManager.Instance.enabled = false; // keeps the session's play time still
 			var session = GameManager.Instance.GenerateNewGame(GameManager.Instance.Database.Get<Mode>(Constants.Modes.HISTORICAL));
@@ -100,7 +99,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void DamagedSaveDoesNotLoad()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Play.Do(NewGame);
 			File.WriteAllText(SaveFile, File.ReadAllText(SaveFile).Substring(8));
 			Restart();
@@ -110,7 +109,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void NewGameWhileUnreachableRetriesOnceBack()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Settings("alice", false);
 			Play.Do(NewGame);
 			Assert.NotNull(Find<DisconnectedNewUI>());
@@ -127,7 +126,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void NewGameWhileUnreachableLogsOutAndPlaysAnonymously()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Settings("alice", false);
 			Play.Do(NewGame);
 			Play.Do("click logoutButton", "wait 3");
@@ -139,7 +138,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void ContinueWhileUnreachableOffersTheLocalCopy()
 		{
-			Play.Start(Alice);
+			Play.Start(Play.Alice);
 			Play.Do(NewGame);
 			Restart();
 			Settings("alice", false);
