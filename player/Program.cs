@@ -98,7 +98,9 @@ namespace Ratify.Player
 						Report(HostUI.ClickLink(Find(words[1]), words[2]), "no such link");
 						break;
 					case "type":
-						Report(HostUI.Type(Find(words[1]), line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim()), "not an input field");
+						// the text follows the name (and its closing quote), searched after the verb
+						int end = line.IndexOf(words[1], words[0].Length) + words[1].Length;
+						Report(HostUI.Type(Find(words[1]), line.Substring(end < line.Length && line[end] == '"' ? end + 1 : end).Trim()), "not an input field");
 						break;
 					case "slide":
 						var bar = Find(words[1]).GetComponent<Scrollbar>();
@@ -123,6 +125,11 @@ namespace Ratify.Player
 				return true;
 			}
 			catch (ArgumentException e)
+			{
+				Console.WriteLine(e.Message);
+				return true;
+			}
+			catch (FormatException e)
 			{
 				Console.WriteLine(e.Message);
 				return true;
@@ -206,7 +213,6 @@ namespace Ratify.Player
 		/// <summary>Prints the open screens (a plain UIRoot: while active) with their buttons, toggles, fields and texts, and the world's pickable objects.</summary>
 		public static void List()
 		{
-			var seen = new Dictionary<string, int>();
 			foreach (var root in UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen || (x.GetType() == typeof(UIRoot) && x.gameObject.activeSelf)))
 			{
 				Console.WriteLine("[" + root.name + "]");
@@ -215,8 +221,8 @@ namespace Ratify.Player
 					var line = Describe(t.gameObject);
 					if (line != null)
 					{
-						int count;
-						seen[t.name] = count = seen.TryGetValue(t.name, out count) ? count + 1 : 1;
+						// numbered as Find counts them
+						int count = Visible().Where(x => x.name == t.name).TakeWhile(x => x != t).Count() + 1;
 						Console.WriteLine("  " + line.Replace(" " + t.name, " " + t.name + (count > 1 ? "#" + count : "")));
 					}
 				}

@@ -73,5 +73,18 @@ namespace Ratify.Tests
 			Assert.True(SceneManager.GetSceneByName("Editorial").isLoaded);
 			Assert.False(SceneManager.GetSceneByName("Frontend").isLoaded);
 		}
+
+		[Fact]
+		public void TypedCommandsReachTheObjectListNamesAndAMistypedNumberIsOnlyReported()
+		{
+			Play.Start(Play.Alice);
+			Play.Do("wait two", "wait 2");
+
+			// two objects of one name on the title, the first with nothing to list
+			Kit.Obj("Twin", Screen("Titlescreen"));
+			var twin = Kit.Obj("Twin", Screen("Titlescreen")).AddComponent<Button>();
+			string listed = System.Linq.Enumerable.First(InterviewTests.Screen().Split('\n'), x => x.Contains("button Twin"));
+			Assert.Same(twin.gameObject, Program.Find(listed.Trim().Substring("button ".Length)));
+		}
 	}
 }
