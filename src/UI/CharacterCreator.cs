@@ -40,6 +40,8 @@ namespace Ratify.UI
 
         protected override void HandleClose()
         {
+            confirmButton.onClick.RemoveListener(HandleConfirmClick);
+
             var stateEvent = StateEvent.Find(animator, "Off");
             Action<StateEvent.EventType> handler = null;
             handler = (t) => {

@@ -49,6 +49,23 @@ namespace Ratify.Tests
 		}
 
 		[Fact]
+		public void CharacterCreatorOpenedAgainCreatesOncePerConfirm()
+		{
+			Play.Start();
+			Play.Do("wait 2");
+			var creator = (CharacterCreator)Screen("CharacterCreator");
+			var created = 0;
+			creator.OnCreateCharacter += pawn => created++;
+
+			creator.Open();
+			Play.Do("wait 1", "click Pawn(Clone)#2", "click confirmButton", "wait 1");
+			creator.Open();
+			Play.Do("wait 1", "click Pawn(Clone)#3", "click confirmButton");
+
+			Assert.Equal(2, created);
+		}
+
+		[Fact]
 		public void WithASaveContinueResumesItsPhaseAndNewAsksFirst()
 		{
 			Play.Start(Play.Alice);
