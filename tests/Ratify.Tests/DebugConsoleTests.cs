@@ -88,6 +88,24 @@ namespace Ratify.Tests
 		}
 
 		[Fact]
+		public void AliasesLoopingBackAreNotFoundInsteadOfResolvedForever()
+		{
+			Summon();
+			Type("alias self self");
+			Type("self");
+			Assert.Contains("self does not exist", LogText());
+
+			Type("alias ping pong");
+			Type("alias pong ping");
+			Type("ping 20");
+			Assert.Contains("ping does not exist", LogText());
+			Assert.Equal(60, Application.targetFrameRate);
+			Type("unalias self");
+			Type("unalias ping");
+			Type("unalias pong");
+		}
+
+		[Fact]
 		public void PausedGameTakesNoTriggerUntilResumed()
 		{
 			Play.Start();

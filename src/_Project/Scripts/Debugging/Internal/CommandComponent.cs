@@ -14,6 +14,7 @@ namespace Pelnono.Debugging.Internal
 
         private static readonly Regex SPLIT_REGEX = new Regex(" (?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
         private List<string> m_CachedArgs;
+        private readonly HashSet<string> m_ResolvedAliases = new HashSet<string>();
 
         public override void Initialize(DebugConsole inConsole)
         {
@@ -49,6 +50,7 @@ namespace Pelnono.Debugging.Internal
         private void ExecuteCommand()
         {
             Debug.Log("> " + m_InputField.text);
+            m_ResolvedAliases.Clear();
             string commandName = GetCommand(m_InputField.text, ref m_CachedArgs);
             if (commandName != null)
             {
@@ -87,7 +89,7 @@ namespace Pelnono.Debugging.Internal
                 return null;
 
             string command = split[0].Replace("\"", string.Empty);
-            if (DefaultCommands.GetAlias(command, out var actualCommand))
+            if (m_ResolvedAliases.Add(command) && DefaultCommands.GetAlias(command, out var actualCommand))
             {
                 StringBuilder builder = new StringBuilder();
                 builder.Append(actualCommand);
