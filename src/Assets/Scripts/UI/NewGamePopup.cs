@@ -37,6 +37,9 @@ namespace Ratify.UI
 
 		protected override void HandleClose()
 		{
+            continueButton.onClick.RemoveListener(HandleContinueClick);
+            cancelButton.onClick.RemoveListener(HandleCancelClick);
+
             var stateEvent = StateEvent.Find(animator, "Off");
             Action<StateEvent.EventType> handler = null;
             handler = (t) =>
@@ -44,8 +47,6 @@ namespace Ratify.UI
                 if (t == StateEvent.EventType.Exit)
                 {
                     stateEvent.OnEvent -= handler;
-					continueButton.onClick.RemoveListener(HandleContinueClick);
-                    cancelButton.onClick.RemoveListener(HandleCancelClick);
                     gameObject.SetActive(false);
 				}
             };
