@@ -19,9 +19,9 @@ namespace Pelnono.Debugging
         [Conditional("DEVELOPMENT"), DebuggerHidden, DebuggerStepThrough]
         public static void Msg(string inMessage, params object[] inMessageParams)
         {
+            s_CachedStringBuilder.Length = 0;
             s_CachedStringBuilder.AppendFormat(inMessage, inMessageParams);
             Debug.Log(s_CachedStringBuilder.ToString());
-            s_CachedStringBuilder.Length = 0;
         }
 
         [Conditional("DEVELOPMENT"), DebuggerHidden, DebuggerStepThrough]
@@ -33,9 +33,9 @@ namespace Pelnono.Debugging
         [Conditional("DEVELOPMENT"), DebuggerHidden, DebuggerStepThrough]
         public static void Warn(string inMessage, params object[] inMessageParams)
         {
+            s_CachedStringBuilder.Length = 0;
             s_CachedStringBuilder.AppendFormat(inMessage, inMessageParams);
             Debug.LogWarning(s_CachedStringBuilder.ToString());
-            s_CachedStringBuilder.Length = 0;
         }
 
         [Conditional("DEVELOPMENT"), DebuggerHidden, DebuggerStepThrough]
@@ -47,9 +47,9 @@ namespace Pelnono.Debugging
         [Conditional("DEVELOPMENT"), DebuggerHidden, DebuggerStepThrough]
         public static void Error(string inMessage, params object[] inMessageParams)
         {
+            s_CachedStringBuilder.Length = 0;
             s_CachedStringBuilder.AppendFormat(inMessage, inMessageParams);
             Debug.LogError(s_CachedStringBuilder.ToString());
-            s_CachedStringBuilder.Length = 0;
         }
     }
 }
