@@ -41,6 +41,11 @@ namespace Pelnono.Debugging
             useGUILayout = false;
         }
 
+        private void OnDestroy()
+        {
+            Destroy(m_BackgroundTexture);
+        }
+
         private void OnNewEntry(ref FramerateCounter.Entry inEntry)
         {
             if (!m_Visible)
