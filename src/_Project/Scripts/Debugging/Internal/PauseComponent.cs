@@ -106,7 +106,7 @@ namespace Pelnono.Debugging.Internal
             if (m_Console.IsBlocking)
                 return;
 
-            if (m_TimeScale / 2 > 0)
+            if (m_TimeScale / 2 > 0.01f)
                 m_TimeScale /= 2f;
 
             if (!m_Paused)
