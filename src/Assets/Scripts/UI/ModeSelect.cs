@@ -61,15 +61,13 @@ namespace Ratify.UI
             System.Action<StateEvent.EventType> handler = null;
             handler = (t) =>
             {
-                if (t == StateEvent.EventType.Exit)
-                {
-                    stateEvent.OnEvent -= handler;
-					if (OnSelectMode != null)
-					{
-						var historical = GameManager.Instance.Database.Get<Mode>(Constants.Modes.HISTORICAL);
-						OnSelectMode(historical);
-					}
-                }
+                if (t != StateEvent.EventType.Exit) return;
+                stateEvent.OnEvent -= handler;
+				if (OnSelectMode != null)
+				{
+					var historical = GameManager.Instance.Database.Get<Mode>(Constants.Modes.HISTORICAL);
+					OnSelectMode(historical);
+				}
             };             
             stateEvent.OnEvent += handler;
             Close();
@@ -81,14 +79,12 @@ namespace Ratify.UI
 			System.Action<StateEvent.EventType> handler = null;
 			handler = (t) =>
 			{
-				if (t == StateEvent.EventType.Exit)
-				{
-					stateEvent.OnEvent -= handler;
-					if (OnSelectMode != null)
-                    {
-						var freeplay = GameManager.Instance.Database.Get<Mode>(Constants.Modes.FREEPLAY);
-						OnSelectMode(freeplay);
-					}
+				if (t != StateEvent.EventType.Exit) return;
+				stateEvent.OnEvent -= handler;
+				if (OnSelectMode != null)
+                {
+					var freeplay = GameManager.Instance.Database.Get<Mode>(Constants.Modes.FREEPLAY);
+					OnSelectMode(freeplay);
 				}
 			};
 			stateEvent.OnEvent += handler;
