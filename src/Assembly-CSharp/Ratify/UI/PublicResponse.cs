@@ -40,6 +40,8 @@ namespace Ratify {
         }
 
         protected override void HandleOpen() {
+            this.canClose = false;
+
             // Wait for public reaction to move on off
             var observer = this.GetComponent<TimelineLabelObserver>();
             observer.OnEnter.AddListener("PublicReactionToOff", this.HandleToOn);
