@@ -73,6 +73,10 @@ namespace Ratify.UI {
 			var colorClose = $"</color>";
 
 			if (LinksEnabled) {
+				// Links coloured by an earlier refresh keep their one colour tag
+				if (content.text.Contains(colorOpen + linkOpen)) {
+					return;
+				}
 				content.text = content.text.Replace(linkOpen, colorOpen + linkOpen);
 				content.text = content.text.Replace(linkClose, linkClose + colorClose);
 			} else {
