@@ -230,6 +230,8 @@ namespace Ratify.UI
                 time += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
+
+            alpha.alpha = end;
         }
 
         private IEnumerator AnimateDropzoneSize_CR(float start, float end, float duration)
