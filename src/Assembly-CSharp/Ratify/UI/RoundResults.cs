@@ -71,10 +71,13 @@ namespace Ratify.UI {
 
         RoundResult result;
 
+        float starPitch;
+
         //----------
 
         protected override void HandleInitialize() {
             this.continueButton.onClick.AddListener(this.HandleContinueClick);
+            this.starPitch = this.starSfx.pitch;
         }
 
         protected override void HandleOpen() {
@@ -183,6 +186,7 @@ namespace Ratify.UI {
             score += result.TokenPoints;
 
             // Show stars
+            this.starSfx.pitch = this.starPitch;
             for (int i = 0; i < result.Persuasiveness; i++) {
                 var star = this.starSlots[i].transform.GetChild(0).GetComponent<Image>();
                 star.gameObject.SetActive(true);
