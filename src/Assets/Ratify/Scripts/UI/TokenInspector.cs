@@ -73,6 +73,9 @@ namespace Ratify.UI {
 				tokenName.text = string.Empty;
 				tokenDescription.text = string.Empty;
 				tokenCategory.text = string.Empty;
+				foreach (var thumb in characterThumbs) {
+					thumb.gameObject.SetActive(false);
+				}
 			} else {
 				icon.sprite = token.Data.Category.FlatIcon;
 				tokenCategory.text = token.Data.Category.DisplayName;
