@@ -313,6 +313,7 @@ namespace Ratify.UI
             introTimeline.Stop();
             introTransitionTimeline.Stop();
             transitionTimeline.Stop();
+            optionChangeTimeline.Stop();
 
             switch (type)
             {
