@@ -42,6 +42,8 @@ namespace Ratify.UI
 
         protected override void HandleOpen()
         {
+            // A close fade still running would hide the loader once it ends
+            StopAllCoroutines();
             group.alpha = 0;
             gameObject.SetActive(true);
 
