@@ -58,6 +58,8 @@ namespace braneVan
             {
                 onReconnectFailed.Invoke();
             }
+
+            request.Dispose();
         }
 
         public void ContinueWithoutVO()

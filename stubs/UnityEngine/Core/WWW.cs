@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public partial class WWW : CustomYieldInstruction
+	public partial class WWW : CustomYieldInstruction, IDisposable
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		private readonly Task task;
@@ -41,5 +41,10 @@ namespace UnityEngine
 		public string error { get { return isDone ? failure : null; } }
 
 		public override bool keepWaiting { get { return !isDone; } }
+
+		// Nothing native to release here: the HTTP client is shared
+		public void Dispose()
+		{
+		}
 	}
 }
