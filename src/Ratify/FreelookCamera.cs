@@ -67,22 +67,20 @@ namespace Ratify
         {
             if (Input.touchCount != 1)
             {
+                if (isPanning)
+                {
+                    // A pan cut short (a second finger, or the touch lost) lets go of the target
+                    moveTarget.isKinematic = false;
+                }
                 isPanning = false;
                 return;
             }
 
+            cursorPosLastFrame = touch.position;
             touch = Input.GetTouch(0);
             var cursorPos = touch.position;
 
-            if (isPanning)
-            {
-                // Check if any fingers have given up and stopped touching the screen
-                if (touch.phase == TouchPhase.Ended)
-                {
-                    isPanning = false;
-                }
-            }
-            else
+            if (!isPanning)
             {
                 if (touch.phase == TouchPhase.Began)
                 {
@@ -95,8 +93,6 @@ namespace Ratify
                     }
                 }
             }
-
-            cursorPosLastFrame = cursorPos;
         }
 
         private void FixedUpdate()
@@ -113,6 +109,8 @@ namespace Ratify
                 }
                 else if (touch.phase == TouchPhase.Ended)
                 {
+                    // The finger has given up and stopped touching the screen
+                    isPanning = false;
                     var diff = (cursorPos - cursorPosLastFrame) * force;
                     moveTarget.isKinematic = false;
 

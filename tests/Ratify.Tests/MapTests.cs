@@ -179,6 +179,38 @@ namespace Ratify.Tests
 		}
 
 		[Fact]
+		public void APinchZoomsByTheFingersSpreadAndALiftedPanLetsGoOfTheViewWithItsFlick()
+		{
+			Continue(s => Printed(s, 1, 2));
+			var director = UnityEngine.Object.FindObjectOfType<MapDirector>();
+			Play.Do("slide zoomSlider 0.3", "wait 3");
+			var zoom = director.CurrentZoom;
+			Play.Do("pinch 1.5");
+			// the fingers 200 pixels apart, then 300: a tenth more zoom, and no more while they rest
+			Assert.Equal(zoom + 0.1f, director.CurrentZoom, 2);
+
+			var view = Program.Find("FreelookTarget").GetComponent<Rigidbody>();
+			Play.Do("drag Georgia NewHampshire");
+			Assert.False(view.isKinematic);
+
+			// a finger flicks the map: it moves, and lifts further on
+			var point = (Vector2)Program.Find("FreelookTarget/Camera").GetComponent<Camera>().WorldToScreenPoint(Program.Find("Georgia").transform.position);
+			foreach (var x in new[] { 0f, 10f, 20f, 60f })
+			{
+				UnityEngine.StandIn.HostInput.SetTouch(0, point + new Vector2(x, 0));
+				if (x == 60f)
+				{
+					UnityEngine.StandIn.HostInput.EndTouch(0);
+				}
+				UnityEngine.StandIn.Engine.Frame();
+			}
+			Play.Do("wait 0.1");
+			var released = view.transform.position;
+			Play.Do("wait 1");
+			Assert.True((view.transform.position - released).magnitude > 0.01f);
+		}
+
+		[Fact]
 		public void TheChatLogAndHelpReferenceShowTheEntryPickedWithOnlyItOn()
 		{
 			// the example game up to the map after two interviews: the friend's, then Rev. Hale's

@@ -82,6 +82,8 @@ namespace Ratify
                         var zoom = currentZoom - diff * touchZoomSensitivity;
                         SetZoom(zoom);
                         if (OnTargetZoomChanged != null) OnTargetZoomChanged(zoom);
+                        startPinchPos1 = t1.position;
+                        startPinchPos2 = t2.position;
                     }
                 }
                 else hasStartedPinchZoom = false;
