@@ -113,6 +113,17 @@ namespace Ratify.Tests
 		}
 
 		[Fact]
+		public void AnAwardedTokenFromThePoolWaitsForOneSheenAtATime()
+		{
+			Interview("Intro");
+			Choose("What news");
+			Choose("Why do some");
+			UnityEngine.StandIn.HostUI.Click(Program.Find("Award1"));
+			var sheen = StateEvent.Find(Kit.Get<Animator>(UnityEngine.Object.FindObjectOfType<Ratify.Token>(), "sheenEffect"), "Complete");
+			Assert.Single(((Delegate)typeof(StateEvent).GetField("OnEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sheen)).GetInvocationList());
+		}
+
+		[Fact]
 		public void TheGraphLinksQuestionsGoodbyesNewQuestionsAndLocksFollowUps()
 		{
 			Play.Start();

@@ -31,6 +31,7 @@ namespace Ratify {
         [SerializeField] private bool isShiny = true;
 
         private Coroutine sheenCR;
+        private System.Action<StateEvent.EventType> sheenHandler;
 
         public HashSet<Character> ObtainedFrom { get { return obtainedFrom; } }
         public int SortOrder { get { return sortOrder; } set { sortOrder = value; } }
@@ -97,6 +98,10 @@ namespace Ratify {
                 StopCoroutine(sheenCR);
                 sheenCR = null;
             }
+            if (sheenHandler != null) {
+                StateEvent.Find(sheenEffect, "Complete").OnEvent -= sheenHandler;
+                sheenHandler = null;
+            }
             sheenEffect.gameObject.SetActive(false);
         }
 
@@ -112,6 +117,7 @@ namespace Ratify {
             handler = (t) => {
                 if (t == StateEvent.EventType.End) {
                     stateEvent.OnEvent -= handler;
+                    sheenHandler = null;
                     sheenEffect.gameObject.SetActive(false);
 
                     var newDelay = UnityEngine.Random.Range(sheenDelayMin, sheenDelayMax);
@@ -119,6 +125,7 @@ namespace Ratify {
                 }
             };
             stateEvent.OnEvent += handler;
+            sheenHandler = handler;
         }
 
         public IEnumerator FadeIcon_CR(float start, float end, float duration) {
