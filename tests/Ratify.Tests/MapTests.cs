@@ -213,15 +213,15 @@ namespace Ratify.Tests
 		[Fact]
 		public void TheChatLogAndHelpReferenceShowTheEntryPickedWithOnlyItOn()
 		{
-			// the example game up to the map after two interviews: the friend's, then Rev. Hale's
+			// the example game up to the map after two interviews: the friend's, then Pieter Van Dyke's
 			Play.Start(Play.Alice);
-			Play.Do(WholeGameTests.Example().TakeWhile(x => x != "drag Player CT-Farm").ToArray());
+			Play.Do(WholeGameTests.Example().TakeWhile(x => x != "drag Player DE-Town").ToArray());
 			Func<string, bool> on = name => Program.Find(name).GetComponent<UnityEngine.UI.Toggle>().isOn;
 
 			Play.Do("click chatLogButton", "click characterPool/Item(Clone)#2");
 			Assert.Equal("Eliza Porter", Find<TMP_Text>("headerName").text);
 			Play.Do("click characterPool/Item(Clone)");
-			Assert.Equal("Rev. Nathaniel Hale", Find<TMP_Text>("headerName").text);
+			Assert.Equal("Pieter Van Dyke", Find<TMP_Text>("headerName").text);
 			Assert.True(on("characterPool/Item(Clone)"));
 			Assert.False(on("characterPool/Item(Clone)#2"));
 
