@@ -2032,6 +2032,7 @@ namespace Ratify
 
         public void ConfirmPressLocation()
         {
+            mapUI.OnPressStateChosen -= ConfirmPressLocation;
             overlayUI.Close();
             timelineUI.Close();
             headerUI.Close();
