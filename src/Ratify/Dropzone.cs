@@ -45,7 +45,7 @@ namespace Ratify
         private void OnTriggerEnter(Collider other)
         {
             var grabbable = other.GetComponentInParent<Grabbable>();
-            if (grabbable != null)
+            if (grabbable != null && !heldInside.Contains(grabbable))
             {
                 grabbable.OnRelease += HandleRelease;
                 heldInside.Add(grabbable);
