@@ -154,6 +154,7 @@ namespace Ratify
 			foreach (Token token in tokens)
 			{
 				token.ToggleSparkle(false);
+				token.GetComponent<Grabbable>().enabled = false;
 			}
 			offTimeline.stopped += HandleHideComplete;
 			offTimeline.Play();
