@@ -21,7 +21,7 @@ namespace Ratify
             {
                 interviewable = value;
                 // Can get called before "on" animation sets in
-                if (rangeAnimator.isInitialized)
+                if (iconAnimator.isInitialized)
                 {
                     iconAnimator.ResetTrigger("on");
                     iconAnimator.ResetTrigger("off");
