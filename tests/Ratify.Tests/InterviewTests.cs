@@ -118,6 +118,7 @@ namespace Ratify.Tests
 			Interview("Intro");
 			Choose("What news");
 			Choose("Why do some");
+			// the click alone, before the token's first sheen ends and its handlers let go
 			UnityEngine.StandIn.HostUI.Click(Program.Find("Award1"));
 			var sheen = StateEvent.Find(Kit.Get<Animator>(UnityEngine.Object.FindObjectOfType<Ratify.Token>(), "sheenEffect"), "Complete");
 			Assert.Single(((Delegate)typeof(StateEvent).GetField("OnEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sheen)).GetInvocationList());

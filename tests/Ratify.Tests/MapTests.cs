@@ -186,7 +186,7 @@ namespace Ratify.Tests
 			Play.Do("slide zoomSlider 0.3", "wait 3");
 			var zoom = director.CurrentZoom;
 			Play.Do("pinch 1.5");
-			// the fingers 200 pixels apart, then 300: a tenth more zoom, and no more while they rest
+			// the fingers 200 pixels apart, then 300: a tenth more zoom, not the whole spread again at each frame
 			Assert.Equal(zoom + 0.1f, director.CurrentZoom, 2);
 
 			var view = Program.Find("FreelookTarget").GetComponent<Rigidbody>();
