@@ -80,14 +80,14 @@ namespace Ratify.Tests
 
 			// A detour shows the deposit for a token held; a wrong token is handed back
 			Choose("sailing");
-			Assert.Contains("text Deposit1: No Bill of Rights", Screen());
-			Play.Do("drag " + Token("Weak Confederation") + " Deposit1", "wait 1");
+			Assert.Contains("text Deposit1#2: No Bill of Rights", Screen());
+			Play.Do("drag " + Token("Weak Confederation") + " Deposit1#2", "wait 1");
 			Assert.DoesNotContain("what stops one branch", Screen());
 			Assert.Equal(2, UnityEngine.Object.FindObjectOfType<TokenTray>().GetTokens().Length);
 
 			Play.Do("hold " + Token("No Bill of Rights"));
 			Assert.True(Open("TokenInspector"));
-			Play.Do("drag " + Token("No Bill of Rights") + " Deposit1", "wait 1");
+			Play.Do("drag " + Token("No Bill of Rights") + " Deposit1#2", "wait 1");
 			Choose("what stops one branch");
 
 			// The award: the tutorial, then the token taken to the tray
