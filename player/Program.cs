@@ -124,12 +124,7 @@ namespace Ratify.Player
 				Console.WriteLine("Missing argument. Type 'help'.");
 				return true;
 			}
-			catch (ArgumentException e)
-			{
-				Console.WriteLine(e.Message);
-				return true;
-			}
-			catch (FormatException e)
+			catch (Exception e) when (e is ArgumentException || e is FormatException)
 			{
 				Console.WriteLine(e.Message);
 				return true;
@@ -213,6 +208,15 @@ namespace Ratify.Player
 		/// <summary>Prints the open screens (a plain UIRoot: while active) with their buttons, toggles, fields and texts, and the world's pickable objects.</summary>
 		public static void List()
 		{
+			// each active object numbered as Find counts it
+			var visible = Visible().ToList();
+			var counts = new Dictionary<string, int>();
+			var number = new Dictionary<Transform, int>();
+			foreach (var x in visible)
+			{
+				int n;
+				counts[x.name] = number[x] = counts.TryGetValue(x.name, out n) ? n + 1 : 1;
+			}
 			foreach (var root in UnityEngine.Object.FindObjectsOfType<UIRoot>().Where(x => x.IsOpen || (x.GetType() == typeof(UIRoot) && x.gameObject.activeSelf)))
 			{
 				Console.WriteLine("[" + root.name + "]");
@@ -221,8 +225,7 @@ namespace Ratify.Player
 					var line = Describe(t.gameObject);
 					if (line != null)
 					{
-						// numbered as Find counts them
-						int count = Visible().Where(x => x.name == t.name).TakeWhile(x => x != t).Count() + 1;
+						int count = number[t];
 						Console.WriteLine("  " + line.Replace(" " + t.name, " " + t.name + (count > 1 ? "#" + count : "")));
 					}
 				}
@@ -246,12 +249,10 @@ namespace Ratify.Player
 				}
 			}
 			// numbered as Find counts them; a token says which it is
-			var counts = new Dictionary<string, int>();
 			var world = new List<string>();
-			foreach (var x in Visible())
+			foreach (var x in visible)
 			{
-				int n;
-				counts[x.name] = n = counts.TryGetValue(x.name, out n) ? n + 1 : 1;
+				int n = number[x];
 				if (x.GetComponent<Collider>() != null && ((x.GetComponentInParent<Canvas>() == null && x.GetComponent<Clickable>() != null) || x.gameObject.layer == LayerMask.NameToLayer("Grabbable")))
 				{
 					var token = x.GetComponent<Token>();
