@@ -12,11 +12,11 @@ namespace Ratify.UI
 
         private bool isShown;
 
-        public void PointAt(Vector3 v)
+        public void PointAt(Vector3 target)
         {
-            Vector3 dir = v - transform.position;
-            float a = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-            rotation.rotation = Quaternion.Euler(0, 0, a + 90);
+            Vector3 dir = target - transform.position;
+            float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+            rotation.rotation = Quaternion.Euler(0, 0, angle + 90);
         }
 
         public void SetSprite(Sprite sprite)

@@ -85,9 +85,9 @@ namespace Ratify.UI
         private void SkipOptionOff()
         {
             var track = ((TimelineAsset)activeTimeline.playableAsset).GetRootTracks().Where(x => x is TimelineLabel.TimelineLabelTrack).FirstOrDefault();
-            var c = track.GetClips().Where(x => x.displayName == "OptionsOff").FirstOrDefault();
+            var clip = track.GetClips().Where(x => x.displayName == "OptionsOff").FirstOrDefault();
 
-            activeTimeline.time = c.start;
+            activeTimeline.time = clip.start;
         }
 
         private void HandleTimelineEvent(TimelineLabel.TimelineLabel label)

@@ -73,9 +73,9 @@ namespace Ratify.UI
                 RectTransform CanvasRect = canvas.transform as RectTransform;
 
                 // then you calculate the position of the UI element
-                Vector3 pos1 = cam.WorldToScreenPoint(pawn.transform.position);
+                Vector3 screenPoint = cam.WorldToScreenPoint(pawn.transform.position);
                 Vector3 pos;
-                RectTransformUtility.ScreenPointToWorldPointInRectangle(CanvasRect, pos1, canvas.worldCamera, out pos);
+                RectTransformUtility.ScreenPointToWorldPointInRectangle(CanvasRect, screenPoint, canvas.worldCamera, out pos);
 
                 pos += (Vector3)offset;
 
