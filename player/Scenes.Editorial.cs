@@ -69,8 +69,8 @@ namespace Ratify.Player
 			// full) and the footer
 			var pamphlet = Kit.Obj("Pamplet", canvas, false).AddComponent<Pamplet>();
 			var scroll = Kit.Obj("scrollRect", pamphlet).AddComponent<ScrollRect>();
-			scroll.content = (RectTransform)Kit.Obj("Content", scroll).AddComponent<RectTransform>();
-			var section = (RectTransform)Kit.Obj("DropZone", scroll.content).AddComponent<RectTransform>();
+			scroll.content = Kit.Obj("Content", scroll).AddComponent<RectTransform>();
+			var section = Kit.Obj("DropZone", scroll.content).AddComponent<RectTransform>();
 			section.gameObject.AddComponent<CanvasGroup>();
 			section.sizeDelta = new Vector2(400f, 150f);
 			section.position = desk.TransformPoint(new Vector3(0f, 1.5f, EdDesk));

@@ -21,7 +21,7 @@ namespace Ratify.Tests
 		[Fact]
 		public void TheExampleGamePlaysFromANewGameToTheGameOverScreen()
 		{
-			Play.Start("{\"user\": \"alice\", \"online\": true}");
+			Play.Start(Play.Alice);
 			Session ended = null;
 			foreach (var line in Example())
 			{
