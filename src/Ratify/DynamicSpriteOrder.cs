@@ -23,8 +23,8 @@ namespace Ratify
 
         private void Resort()                                                                                           
         {
-            var _order = Mathf.FloorToInt(transform.position.z * 100);
-            spriteRenderer.sortingOrder = Mathf.Clamp(-_order, -32768, 32767);
+            var order = Mathf.FloorToInt(transform.position.z * 100);
+            spriteRenderer.sortingOrder = Mathf.Clamp(-order, -32768, 32767);
         }
     }
 }

@@ -53,8 +53,8 @@ namespace Ratify
 
         private Vector3 GetMovementVector(Vector3 v)
         {
-            var up = Vector3.Cross(planeUp, planeNormal);
-            return up * v.x + planeUp * v.y;
+            var right = Vector3.Cross(planeUp, planeNormal);
+            return right * v.x + planeUp * v.y;
         }
 
         private void Move(Vector3 direction, float t)

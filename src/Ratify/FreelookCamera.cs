@@ -104,8 +104,8 @@ namespace Ratify
                 if (touch.phase == TouchPhase.Moved)
                 {
                     var dPos = (cursorPos - startCursorPos) * sensitivity;
-                    var matrixPos = startMapPos + GetMovementVector(dPos) * Time.deltaTime * Factor;
-                    moveTarget.transform.position = matrixPos;
+                    var mapPos = startMapPos + GetMovementVector(dPos) * Time.deltaTime * Factor;
+                    moveTarget.transform.position = mapPos;
                 }
                 else if (touch.phase == TouchPhase.Ended)
                 {
@@ -121,8 +121,8 @@ namespace Ratify
 
         private Vector3 GetMovementVector(Vector3 v)
         {
-            var up = Vector3.Cross(planeUp, planeNormal);
-            return up * v.x + planeUp * v.y;
+            var right = Vector3.Cross(planeUp, planeNormal);
+            return right * v.x + planeUp * v.y;
         }
     }
 }

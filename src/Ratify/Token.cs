@@ -65,8 +65,8 @@ namespace Ratify {
             TokenFactory tokenFactory = GetComponent<PooledObject>().Owner.GetComponent<TokenFactory>();
             mesh.material = tokenFactory.TierMaterials[tier];
 
-            foreach (var i in iconRenderers) {
-                i.sprite = data.Category.TokenIcons[tier];
+            foreach (var iconRenderer in iconRenderers) {
+                iconRenderer.sprite = data.Category.TokenIcons[tier];
             }
         }
 

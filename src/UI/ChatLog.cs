@@ -139,7 +139,7 @@ namespace Ratify.UI
                 return null;
             }
 
-            var node = interview.nodes.Cast<InterviewNode>().Where(x => x.Id == lookup.NodeId).FirstOrDefault();
+            var node = interview.nodes.Where(x => x.Id == lookup.NodeId).FirstOrDefault();
             if (node == null)
             {
                 Debug.LogErrorFormat("Unable to find action '{0}' in interview '{1}'", lookup.NodeId, lookup.InterviewId);

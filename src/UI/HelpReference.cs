@@ -47,16 +47,16 @@ namespace Ratify.UI
             entryPool.RecycleAll(true);
             foreach (var entry in database)
             {
-                var object_ = entryPool.Create();
-                object_.transform.SetAsLastSibling();
+                var entryObject = entryPool.Create();
+                entryObject.transform.SetAsLastSibling();
 
-                var text = object_.GetComponentInChildren<TextMeshProUGUI>(true);
+                var text = entryObject.GetComponentInChildren<TextMeshProUGUI>(true);
                 text.text = entry.Title;
 
-                var thumbnail = object_.transform.Find("Thumbnail").GetComponent<Image>();
+                var thumbnail = entryObject.transform.Find("Thumbnail").GetComponent<Image>();
                 thumbnail.sprite = entry.Icon;
 
-                var toggle = object_.GetComponent<Toggle>();
+                var toggle = entryObject.GetComponent<Toggle>();
                 toggle.onValueChanged.RemoveAllListeners();
                 toggle.onValueChanged.AddListener(b => { if (b) ShowEntry(entry); });
                 toggle.isOn = false;
@@ -116,7 +116,7 @@ namespace Ratify.UI
                 return null;
             }
 
-            var node = interview.nodes.Cast<InterviewNode>().Where(x => x.Id == lookup.NodeId).FirstOrDefault();
+            var node = interview.nodes.Where(x => x.Id == lookup.NodeId).FirstOrDefault();
             if (node == null)
             {
                 Debug.LogErrorFormat("Unable to find action '{0}' in interview '{1}'", lookup.NodeId, lookup.InterviewId);
