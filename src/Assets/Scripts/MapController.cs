@@ -84,8 +84,7 @@ namespace Ratify
                 {
                     npc.GetComponent<Clickable>().OnClick += (c) =>
                     {
-                        NPCPawn pawn = npc;
-                        StartCoroutine(MovePlayerTo(pawn));
+                        StartCoroutine(MovePlayerTo(npc));
                     };
                 }
             }
@@ -1243,11 +1242,11 @@ namespace Ratify
         private void FixPlayerHover()
         {
             // Fix broken hover animation caused by disabling player pawn
-            Animator playerUI = playerPawn.GetComponent<Animator>();
-            playerUI.keepAnimatorControllerStateOnDisable = false;
-            playerUI.gameObject.SetActive(false);
-            playerUI.gameObject.SetActive(true);
-            playerUI.keepAnimatorControllerStateOnDisable = true;
+            Animator playerAnimator = playerPawn.GetComponent<Animator>();
+            playerAnimator.keepAnimatorControllerStateOnDisable = false;
+            playerAnimator.gameObject.SetActive(false);
+            playerAnimator.gameObject.SetActive(true);
+            playerAnimator.keepAnimatorControllerStateOnDisable = true;
         }
 
         private void ShowEarlyResultsPopup(Stance outcome, RoundResult result)
