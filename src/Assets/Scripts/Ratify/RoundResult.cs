@@ -54,7 +54,7 @@ namespace Ratify
             int required = session.Customization.Stance.Value.Id == Constants.Stances.FEDERALIST ? settings.RatificationThreshold : (session.Customization.Mode.Value.Conventions.Length - settings.RatificationThreshold) + 1;
             float influence = session.GetPamphletInfluence();
 
-            int hasAchieved = 0;
+            int achieved = 0;
 
             foreach (StateMemento memento in session.Conventions.Select((DatabaseRef<Data.State> x) => session.GetStateMemento(x.Value)))
             {
@@ -72,8 +72,8 @@ namespace Ratify
                     stateResult.ConventionResult = memento.FinalStance.Value;
 
                 }
-                List<Data.State> hasTokens = session.GetConventionsForRound(result.RoundIndex);
-                if (hasTokens.Contains(memento.Data.Value))
+                List<Data.State> roundConventions = session.GetConventionsForRound(result.RoundIndex);
+                if (roundConventions.Contains(memento.Data.Value))
                 {
                     stateResult.ConventionResult = GetFinalStance(stateResult.NewAttitude); //update any prev results
                     stateResult.HeldConventionThisRound = true;
@@ -84,8 +84,8 @@ namespace Ratify
                 }
                 if (stateResult.ConventionResult != null && stateResult.ConventionResult.Id == session.Customization.Stance.Value.Id)
                 {
-                    hasAchieved++;
-                    if (hasAchieved >= required && stateResult.HeldConventionThisRound)
+                    achieved++;
+                    if (achieved >= required && stateResult.HeldConventionThisRound)
                     {
                         stateResult.VictoryThresholdBonus = true;
                     }

@@ -175,8 +175,8 @@ namespace Ratify
             }
             else
             {
-                List<NodeLookup> charsToConvert = null;
-                ioSerializer.ObjectArray("Nodes", ref charsToConvert);
+                List<NodeLookup> oldNodes = null;
+                ioSerializer.ObjectArray("Nodes", ref oldNodes);
             }
         }
     }
